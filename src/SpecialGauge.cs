@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using FENLEVIA;
 using FENLEVIA.Base;
 using FENLEVIA.Logic;
-using MP.Map;
 using FENLEVIA.Sdb;
 using FENLEVIA.Util;
 

@@ -1,10 +1,7 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using System;
 
-using VoxelBusters.CoreLibrary;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.NativePlugins.Demo;
 using VoxelBusters.Utility;
 using FENLEVIA.Util;
 

@@ -142,6 +142,12 @@ namespace FENLEVIA
                 Invoke("DelayPlayEffect", delay);
             }
         }
+
+        void DelayPlayEffect()
+        {
+            // Plays the oldest queued effect.
+            effSource.PlayOneShot(effectDic[delayEffQueue.Dequeue()]);
+        }
         #endregion
     }
 }

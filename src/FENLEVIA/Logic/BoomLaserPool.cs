@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 using FENLEVIA.Base;
 using FENLEVIA.Util;
-using FENLEVIA.Manager;
 using FENLEVIA.UI;
-using Stores;
 
 namespace FENLEVIA.Logic
 {

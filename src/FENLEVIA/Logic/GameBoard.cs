@@ -674,6 +674,7 @@ namespace FENLEVIA.Logic {
 					if (rangeBlock.isAnimated) return true;
 					rangeBlock.isAnimated = true;
 					boomAniPosList.Add(new SourceBlockData(destroyPos, BoomDir.Both, DestroyBlockState.BoomRange));
+					PlayBreakAni(onBlock);
 					return true;
 				default:
 					break;

@@ -195,6 +195,7 @@ namespace FENLEVIA.Logic
                     {
                         // Width clears the bomb's row plus the rows above and below, and Height
                         // does the same for columns. Both does both.
+                        case OnBlockType.BoomRangeBlock:
                         case OnBlockType.BoomBlock:  //폭탄블럭일 경우
                             if (boomDir == BoomDir.Width || boomDir == BoomDir.Both)
                             {

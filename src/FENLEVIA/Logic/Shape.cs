@@ -221,7 +221,7 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
         }
     }
 
-    public void SetActivate(bool isActivate, float fadeTime)
+    public void SetActivate(bool isActivate, float fadeTime = 0.2f)
     {
         for (int j = 0; j < blockArr.GetLength(1); j++)
         {

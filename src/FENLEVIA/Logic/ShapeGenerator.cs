@@ -7,7 +7,6 @@ using FENLEVIA.Sdb;
 using FENLEVIA.Util;
 using FENLEVIA.Base;
 using FENLEVIA.Tutorial;
-using RenneVio.Util;
 
 namespace FENLEVIA.Logic
 {
@@ -101,7 +100,7 @@ namespace FENLEVIA.Logic
             // by 150/874 of itself; for example, 874 becomes 724. Otherwise 520 is used.
             float fWidth = 0;
             float viewWidth = 520;
-            if (DeviceUtil.GetScaleMatch() == 1f)
+            if (GameUtil.GetScaleMatch() == 1f)
             {
                 viewWidth = GetComponent<RectTransform>().rect.width;
                 if (viewWidth > 520)

@@ -8,7 +8,6 @@ using FENLEVIA.Base;
 using FENLEVIA.UI;
 using FENLEVIA.Logic;
 using DG.Tweening;
-using FENLEVIA.Util.EasyMobile.Example;
 using VoxelBusters.NativePlugins;
 using Random = UnityEngine.Random;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using FENLEVIA.Base;
 using FENLEVIA.UI;
 using FENLEVIA.Util;
@@ -137,7 +136,7 @@ namespace FENLEVIA.Scene
 		
 		private void SetDayNightImage()
 		{
-			if (SkinManager.Instance.CurrUiSkinType == UiSkinType.Day)
+			if (SkinManager.Instance.CurrUiSkinType == Sdb.UISkinType.Day)
 			{
 				_dayNightImage.sprite = daySprite;
 			}

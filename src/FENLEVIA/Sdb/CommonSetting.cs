@@ -1,6 +1,4 @@
-using FENLEVIA.Controller;
 using FENLEVIA.Logic;
-using FENLEVIA.Skin;
 using FENLEVIA.Util;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using FENLEVIA.Util;
 using FENLEVIA.Sdb;
 using FENLEVIA.Base;
-using MP.Map;
 using DG.Tweening;
 
 namespace FENLEVIA.Tutorial

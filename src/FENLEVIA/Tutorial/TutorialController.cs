@@ -1,5 +1,4 @@
 using System.Collections;
-using TP;
 using DG.Tweening;
 using FENLEVIA.Base;
 using FENLEVIA.Logic;
@@ -8,7 +7,6 @@ using FENLEVIA.UI;
 using FENLEVIA.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using AudioType = FENLEVIA.AudioType;
 
 namespace FENLEVIA.Tutorial
 {
@@ -240,6 +238,16 @@ namespace FENLEVIA.Tutorial
         public void OnPressedTutoDimming()
         {
             isSkip = true;
+        }
+
+        bool isSkip;
+
+        // Ends after time seconds, or at once when the popup was skipped.
+        IEnumerator WaitFor(float time)
+        {
+            float endTime = Time.time + time;
+            while (!isSkip && Time.time < endTime)
+                yield return null;
         }
     }
 }

@@ -1,0 +1,233 @@
+// Stand-in for the Unity engine's services (UnityEngine): Time, Random, Debug, Application, Screen, Input, Camera and assets.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static double timeAsDouble;
+
+        public static float time => (float)timeAsDouble;
+        public static float deltaTime { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        internal static int frameCount;
+
+        internal static void Reset()
+        {
+            timeAsDouble = 0;
+            deltaTime = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+
+    public static class Random
+    {
+        static System.Random rng = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            rng = new System.Random(seed);
+        }
+
+        // Max is exclusive for ints (min when max <= min).
+        public static int Range(int min, int max)
+        {
+            return max <= min ? min : rng.Next(min, max);
+        }
+
+        // Max is inclusive for floats.
+        public static float Range(float min, float max)
+        {
+            return min + (float)rng.NextDouble() * (max - min);
+        }
+    }
+
+    public sealed class Logger
+    {
+        public bool logEnabled { get; set; } = true;
+    }
+
+    // Messages go to the console unless the logger is off.
+    public static class Debug
+    {
+        public static readonly Logger unityLogger = new Logger();
+
+        static void Write(string prefix, object message)
+        {
+            if (unityLogger.logEnabled)
+            {
+                Console.WriteLine(prefix + (message?.ToString() ?? "Null"));
+            }
+        }
+
+        public static void Log(object message) { Write("", message); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogError(object message) { Write("Error: ", message); }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message)
+        {
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        IPhonePlayer = 8,
+        Android = 11
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
+    // A phone build: Android, online.
+    public static class Application
+    {
+        internal static readonly List<string> openedUrls = new List<string>();
+        internal static bool quitRequested;
+
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static string version => "1.0.0";
+        public static int targetFrameRate { get; set; } = -1;
+        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        public static void OpenURL(string url)
+        {
+            openedUrls.Add(url);
+        }
+
+        public static void Quit()
+        {
+            quitRequested = true;
+        }
+
+        internal static void Reset()
+        {
+            openedUrls.Clear();
+            quitRequested = false;
+            targetFrameRate = -1;
+            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; internal set; } = 1080;
+        public static int height { get; internal set; } = 1920;
+
+        internal static void Reset()
+        {
+            width = 1080;
+            height = 1920;
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27
+    }
+
+    // What the host set: the mouse (or one touch) and keys; "Down" holds for the frame after the press.
+    public static class Input
+    {
+        internal static Vector3 mouse;
+        internal static readonly Dictionary<int, (bool held, int downFrame)> buttons = new Dictionary<int, (bool, int)>();
+        internal static readonly Dictionary<KeyCode, (bool held, int downFrame)> keys = new Dictionary<KeyCode, (bool, int)>();
+
+        public static Vector3 mousePosition => mouse;
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static bool GetMouseButton(int button) { return buttons.TryGetValue(button, out var s) && s.held; }
+        public static bool GetMouseButtonDown(int button) { return buttons.TryGetValue(button, out var s) && s.downFrame == Time.frameCount; }
+        public static bool GetKeyDown(KeyCode key) { return keys.TryGetValue(key, out var s) && s.downFrame == Time.frameCount; }
+
+        internal static (bool, int) Press((bool held, int downFrame) s, bool down)
+        {
+            return down && !s.held ? (true, Time.frameCount + 1) : (down, s.downFrame);
+        }
+
+        internal static void Reset()
+        {
+            mouse = Vector3.zero;
+            buttons.Clear();
+            keys.Clear();
+            multiTouchEnabled = true;
+        }
+    }
+
+    // Screen points map to world points one to one on the x/y plane.
+    public sealed class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in Object.FindObjectsOfType<Camera>())
+                {
+                    if (c.enabled && c.CompareTag("MainCamera"))
+                    {
+                        return c;
+                    }
+                }
+                return null;
+            }
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
+        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            return so;
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+
+    // Keeps its pixels in memory.
+    public class Texture2D : Object
+    {
+        readonly int width;
+        readonly Color[] pixels;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            pixels = new Color[width * height];
+        }
+
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public void Apply() { }
+    }
+
+    public class Sprite : Object
+    {
+    }
+
+    public class Material : Object
+    {
+    }
+}
