@@ -45,6 +45,11 @@ namespace Game.Tests
             return (T)Field(o.GetType(), name).GetValue(o);
         }
 
+        public static T GetStatic<T>(Type t, string name)
+        {
+            return (T)Field(t, name).GetValue(null);
+        }
+
         public static void SetStatic(Type t, string name, object value)
         {
             Field(t, name).SetValue(null, value);

@@ -602,13 +602,6 @@ namespace FENLEVIA.Logic {
         }
 		public bool PlayDestroyAnimation(IntVec2 destroyPos, DestroyBlockState blockState = DestroyBlockState.Normal, Direction dir = Direction.None, float delay = 0f) {
 			if (destroyPos.x < 0 || destroyPos.x >= boardSize.x || destroyPos.y < 0 || destroyPos.y >= boardSize.y) return false;
-			if(blockState == DestroyBlockState.Normal) {
-				// On a normal clear the cells of the shape just landed are skipped, so those
-				// blocks keep their landing look and are animated elsewhere.
-				for (int i = 0; i < lastBlockPosList.Count; ++i) {
-					if (destroyPos == lastBlockPosList[i]) return false;
-				}
-			}
 			OnBoardBlock onBlock = animationBoard[destroyPos.x, destroyPos.y];
 			if(onBlock == null) {
 				// An empty cell in a Boom pass counts as handled, so the blast keeps going through
