@@ -10,8 +10,7 @@ namespace FENLEVIA
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings
         {
             // Lists and objects made by a constructor are replaced, not appended to.
-            ObjectCreationHandling = ObjectCreationHandling.Replace,
-            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+            ObjectCreationHandling = ObjectCreationHandling.Replace
         };
 
         public static string Serialize<T>(T data)

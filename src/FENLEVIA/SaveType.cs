@@ -11,8 +11,6 @@ namespace FENLEVIA
     {
         public T val;
 
-        public SaveType() { }
-
         public SaveType(T val)
         {
             this.val = val;

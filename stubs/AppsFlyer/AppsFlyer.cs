@@ -9,7 +9,6 @@ public static class AppsFlyer
         {
             DevKey = null;
             AppId = null;
-            IsStarted = false;
         };
     }
 
@@ -18,9 +17,6 @@ public static class AppsFlyer
 
     /// <summary>Test hook: the app id set.</summary>
     public static string AppId { get; private set; }
-
-    /// <summary>Test hook: whether init was called.</summary>
-    public static bool IsStarted { get; private set; }
 
     public static void setAppsFlyerKey(string key)
     {
@@ -35,6 +31,5 @@ public static class AppsFlyer
     public static void init(string devKey, string callbackObjectName)
     {
         DevKey = devKey;
-        IsStarted = true;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for DOTween's DOTweenAnimation component (DG.Tweening): one tween on its own transform, described by its fields,
+// Stand-in for DOTween's DOTweenAnimation component (DG.Tweening): one scale tween on its own transform, described by its fields,
 // kept after it ends so that it can be rewound and restarted.
 using UnityEngine;
 
@@ -6,14 +6,6 @@ namespace DG.Tweening
 {
     public class DOTweenAnimation : MonoBehaviour
     {
-        public enum AnimationType
-        {
-            LocalMove,
-            Scale,
-            PunchScale
-        }
-
-        public AnimationType animationType = AnimationType.Scale;
         public Vector3 endValueV3 = Vector3.one;
         public float duration = 1f;
         public float delay;
@@ -50,18 +42,7 @@ namespace DG.Tweening
 
         void Create()
         {
-            switch (animationType)
-            {
-                case AnimationType.LocalMove:
-                    tween = transform.DOLocalMove(endValueV3, duration);
-                    break;
-                case AnimationType.PunchScale:
-                    tween = transform.DOPunchScale(endValueV3, duration);
-                    break;
-                default:
-                    tween = transform.DOScale(endValueV3, duration);
-                    break;
-            }
+            tween = transform.DOScale(endValueV3, duration);
             tween.SetEase(easeType).SetDelay(delay).SetLoops(loops, loopType);
             tween.autoKill = false;
         }

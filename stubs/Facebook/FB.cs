@@ -11,17 +11,10 @@ namespace Facebook.Unity
     {
         static FB()
         {
-            EngineHost.Cleared += () =>
-            {
-                IsInitialized = false;
-                ActivateAppCount = 0;
-            };
+            EngineHost.Cleared += () => IsInitialized = false;
         }
 
         public static bool IsInitialized { get; private set; }
-
-        /// <summary>Test hook: how many app launches were recorded.</summary>
-        public static int ActivateAppCount { get; private set; }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
         {
@@ -31,7 +24,6 @@ namespace Facebook.Unity
 
         public static void ActivateApp()
         {
-            ActivateAppCount++;
         }
     }
 }

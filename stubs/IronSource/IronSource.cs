@@ -12,25 +12,12 @@ public static class IronSourceAdUnits
 
 public enum IronSourceBannerPosition
 {
-    TOP = 1,
-    BOTTOM = 2
+    BOTTOM
 }
 
 public class IronSourceBannerSize
 {
-    public static readonly IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
-
-    private readonly string description;
-
-    private IronSourceBannerSize(string description)
-    {
-        this.description = description;
-    }
-
-    public override string ToString()
-    {
-        return description;
-    }
+    public static readonly IronSourceBannerSize BANNER = new IronSourceBannerSize();
 }
 
 public class IronSourcePlacement

@@ -54,7 +54,7 @@ namespace UnityEngine.Purchasing
             });
         }
 
-        public T GetExtension<T>() where T : IStoreExtension
+        public T GetExtension<T>()
         {
             return this is T ext ? ext : default(T);
         }

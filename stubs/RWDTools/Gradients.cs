@@ -10,24 +10,24 @@ namespace RWDTools
     /// <summary>Left to right from startColor to endColor.</summary>
     public class GTLinearGradient : GTGradient
     {
-        public Color startColor = Color.white;
-        public Color endColor = Color.black;
+        public Color startColor;
+        public Color endColor;
     }
 
     /// <summary>A colour at each corner, blended between them.</summary>
     public class GTQuadGradient : GTGradient
     {
-        public Color bottomLeft = Color.white;
-        public Color bottomRight = Color.white;
-        public Color topLeft = Color.black;
-        public Color topRight = Color.black;
+        public Color bottomLeft;
+        public Color bottomRight;
+        public Color topLeft;
+        public Color topRight;
     }
 
     /// <summary>From innerColor at the centre to outerColor at the edge.</summary>
     public class GTRadialGradient : GTGradient
     {
-        public Color innerColor = Color.white;
-        public Color outerColor = Color.black;
+        public Color innerColor;
+        public Color outerColor;
     }
 
     public static class GradientToolUtility

@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine's Animator and animation assets (UnityEngine: Animator, AnimatorStateInfo,
 // RuntimeAnimatorController, AnimationClip, AnimationEvent): plays a clip of its controller by name for the
 // clip's length and calls the clip's events by method name on the object's behaviours as time passes.
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -12,32 +10,18 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
     }
 
     // A clip has no curves here, only its length and events.
     public class AnimationClip : Object
     {
-        readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
+        internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 
         public float length { get; set; }
 
-        public AnimationEvent[] events
-        {
-            get { return eventList.ToArray(); }
-            set
-            {
-                eventList.Clear();
-                eventList.AddRange(value);
-            }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
-            eventList.Add(evt);
+            events.Add(evt);
         }
     }
 
@@ -49,14 +33,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string stateName;
-
         public float length { get; internal set; }
-
-        public bool IsName(string name)
-        {
-            return stateName == name;
-        }
     }
 
     public class Animator : Behaviour
@@ -85,22 +62,13 @@ namespace UnityEngine
             set { m_Controller = value; }
         }
 
-        // Without a given time the state restarts only when it is not the one playing.
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName, int layer, float normalizedTime)
         {
             AnimationClip clip = m_Controller?.animationClips.FirstOrDefault(c => c != null && c.name == stateName);
             if (clip == null)
             {
                 Debug.LogWarning("Animator.Play: state not found: " + stateName);
                 return;
-            }
-            if (float.IsNegativeInfinity(normalizedTime))
-            {
-                if (clip == current)
-                {
-                    return;
-                }
-                normalizedTime = 0f;
             }
             current = clip;
             time = Mathf.Clamp01(normalizedTime) * clip.length;
@@ -109,7 +77,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { stateName = current?.name, length = current != null ? current.length : 0f };
+            return new AnimatorStateInfo { length = current != null ? current.length : 0f };
         }
 
         static void TickAll(float deltaTime)
@@ -152,41 +120,13 @@ namespace UnityEngine
         // Calls the named method on every behaviour of this object that has it.
         void Fire(AnimationEvent e)
         {
-            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+            foreach (Component c in gameObject.components.ToArray())
             {
-                MethodInfo m = FindMethod(mb.GetType(), e.functionName);
-                if (m == null)
+                if (c is MonoBehaviour mb && !mb.destroyed)
                 {
-                    continue;
-                }
-                ParameterInfo[] ps = m.GetParameters();
-                object[] args = new object[0];
-                if (ps.Length == 1)
-                {
-                    Type t = ps[0].ParameterType;
-                    object arg = t == typeof(string) ? e.stringParameter
-                        : t == typeof(float) ? e.floatParameter
-                        : t == typeof(int) ? e.intParameter
-                        : t == typeof(AnimationEvent) ? (object)e
-                        : e.objectReferenceParameter;
-                    args = new[] { arg };
-                }
-                m.Invoke(mb, args);
-            }
-        }
-
-        static MethodInfo FindMethod(Type type, string name)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
-                if (m != null)
-                {
-                    return m;
+                    mb.CallMessage(e.functionName);
                 }
             }
-            return null;
         }
     }
 }

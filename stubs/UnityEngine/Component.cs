@@ -33,11 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t)
-        {
-            return go.CompareTag(t);
-        }
-
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();

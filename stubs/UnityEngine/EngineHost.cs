@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's player loop (UnityEngine): the host that tests drive in place of the engine.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -16,7 +15,7 @@ namespace UnityEngine
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static readonly List<(Object obj, double due)> pendingDestroys = new List<(Object, double)>();
+        static readonly List<Object> pendingDestroys = new List<Object>();
         static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
@@ -47,9 +46,9 @@ namespace UnityEngine
             behaviours.Add(mb);
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            pendingDestroys.Add((obj, delay > 0f ? Time.timeAsDouble + delay : double.MinValue));
+            pendingDestroys.Add(obj);
         }
 
         internal static Object Prefab(string path)
@@ -100,13 +99,10 @@ namespace UnityEngine
                 Send(live, "LateUpdate");
                 Send(live, "FixedUpdate");
 
-                foreach (var pd in pendingDestroys.ToArray())
+                foreach (Object obj in pendingDestroys.ToArray())
                 {
-                    if (pd.due <= Time.timeAsDouble + 1e-5)
-                    {
-                        pendingDestroys.Remove(pd);
-                        Object.DestroyImmediate(pd.obj);
-                    }
+                    pendingDestroys.Remove(obj);
+                    Object.DestroyImmediate(obj);
                 }
             }
         }
@@ -122,20 +118,12 @@ namespace UnityEngine
             }
         }
 
-        // What Application.OpenURL was given, oldest first, and whether Application.Quit was called.
+        // What Application.OpenURL was given, oldest first.
         public static IReadOnlyList<string> OpenedUrls => Application.openedUrls;
-
-        public static bool QuitCalled => Application.quitRequested;
 
         public static void SetMousePosition(Vector3 p)
         {
             Input.mouse = p;
-        }
-
-        public static void SetMouseButton(int button, bool down)
-        {
-            Input.buttons.TryGetValue(button, out var s);
-            Input.buttons[button] = Input.Press(s, down);
         }
 
         public static void SetKey(KeyCode key, bool down)
@@ -186,8 +174,8 @@ namespace UnityEngine
             }
         }
 
-        // Ends every object without messages, forgets prefabs and loaded assets, resets time, input,
-        // screen and PlayerPrefs (memory and file), then raises Cleared.
+        // Ends every object without messages, forgets prefabs and loaded assets, resets time, input
+        // and PlayerPrefs (memory and file), then raises Cleared.
         public static void ResetAll()
         {
             foreach (GameObject go in objects.ToArray())
@@ -207,7 +195,6 @@ namespace UnityEngine
             Resources.Clear();
             Time.Reset();
             Input.Reset();
-            Screen.Reset();
             Application.Reset();
             Debug.unityLogger.logEnabled = true;
             PlayerPrefs.DeleteAllAndFile();

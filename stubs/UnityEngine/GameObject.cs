@@ -14,10 +14,6 @@ namespace UnityEngine
         // A prefab registered with the host: kept out of the scene.
         internal bool isAsset;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -75,11 +71,6 @@ namespace UnityEngine
                 }
                 return t.gameObject.activeSelfFlag && !t.gameObject.isAsset && !destroyed;
             }
-        }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
         }
 
         public void SetActive(bool value)
@@ -176,24 +167,11 @@ namespace UnityEngine
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
 
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return trs.SelfAndDescendants()
                 .Where(t => includeInactive || t.gameObject.activeInHierarchy)
-                .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
-        }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
-            {
-                mb.CallMessage(methodName, value);
-            }
+                .SelectMany(t => t.gameObject.components).Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
         }
 
         internal override void DestroyNow()

@@ -77,7 +77,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXPlayer = 1,
-        WindowsPlayer = 2,
         IPhonePlayer = 8,
         Android = 11
     }
@@ -85,7 +84,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -98,7 +96,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url)
         {
@@ -115,25 +113,17 @@ namespace UnityEngine
             openedUrls.Clear();
             quitRequested = false;
             targetFrameRate = -1;
-            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
     }
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1080;
-        public static int height { get; internal set; } = 1920;
-
-        internal static void Reset()
-        {
-            width = 1080;
-            height = 1920;
-        }
+        public static int width => 1080;
+        public static int height => 1920;
     }
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 
@@ -141,14 +131,11 @@ namespace UnityEngine
     public static class Input
     {
         internal static Vector3 mouse;
-        internal static readonly Dictionary<int, (bool held, int downFrame)> buttons = new Dictionary<int, (bool, int)>();
         internal static readonly Dictionary<KeyCode, (bool held, int downFrame)> keys = new Dictionary<KeyCode, (bool, int)>();
 
         public static Vector3 mousePosition => mouse;
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static bool GetMouseButton(int button) { return buttons.TryGetValue(button, out var s) && s.held; }
-        public static bool GetMouseButtonDown(int button) { return buttons.TryGetValue(button, out var s) && s.downFrame == Time.frameCount; }
         public static bool GetKeyDown(KeyCode key) { return keys.TryGetValue(key, out var s) && s.downFrame == Time.frameCount; }
 
         internal static (bool, int) Press((bool held, int downFrame) s, bool down)
@@ -159,7 +146,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             mouse = Vector3.zero;
-            buttons.Clear();
             keys.Clear();
             multiTouchEnabled = true;
         }
@@ -174,7 +160,7 @@ namespace UnityEngine
             {
                 foreach (Camera c in Object.FindObjectsOfType<Camera>())
                 {
-                    if (c.enabled && c.CompareTag("MainCamera"))
+                    if (c.enabled && c.gameObject.tag == "MainCamera")
                     {
                         return c;
                     }
@@ -189,11 +175,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -204,7 +185,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; internal set; }
     }
 
     // Keeps its pixels in memory.

@@ -65,7 +65,7 @@ namespace UnityEngine
                 CallMessage("OnDestroy");
             }
             StopAllCoroutines();
-            CancelInvoke();
+            EngineHost.invokes.RemoveAll(i => i.owner == this);
             base.DestroyNow();
         }
 
@@ -142,17 +142,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in EngineHost.coroutines.ToArray())
-            {
-                if (co.owner == this && co.root == routine)
-                {
-                    co.Stop();
-                }
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in EngineHost.coroutines.ToArray())
@@ -169,19 +158,9 @@ namespace UnityEngine
             EngineHost.invokes.Add(new EngineHost.PendingInvoke { owner = this, method = methodName, due = Time.timeAsDouble + time });
         }
 
-        public void CancelInvoke()
-        {
-            EngineHost.invokes.RemoveAll(i => i.owner == this);
-        }
-
         public void CancelInvoke(string methodName)
         {
             EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineHost.invokes.Exists(i => i.owner == this && i.method == methodName);
         }
 
         internal void RunInvoke(string methodName)

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum HideFlags
     {
-        None = 0,
         HideAndDontSave = 61
     }
 
@@ -66,19 +65,19 @@ namespace UnityEngine
             return !IsNull(o);
         }
 
-        // Destroy happens at the end of the current frame (or after t seconds), as in the engine.
-        public static void Destroy(Object obj, float t = 0f)
+        // Destroy happens at the end of the current frame, as in the engine.
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj))
             {
                 return;
             }
-            EngineHost.ScheduleDestroy(obj, t);
+            EngineHost.ScheduleDestroy(obj);
         }
 
-        public static void DestroyObject(Object obj, float t = 0f)
+        public static void DestroyObject(Object obj)
         {
-            Destroy(obj, t);
+            Destroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)

@@ -1,38 +1,19 @@
-// Stand-in for the Unity engine's ParticleSystem (UnityEngine): keeps its play state, main settings and a count of emitted particles; nothing is simulated.
+// Stand-in for the Unity engine's ParticleSystem (UnityEngine): keeps its play state and main settings; nothing is simulated.
 using System;
 
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        // A value that may vary between two bounds; a constant has both bounds equal.
+        // A value that may vary up to a bound.
         [Serializable]
         public struct MinMaxCurve
         {
-            public float constantMin;
             public float constantMax;
 
             public MinMaxCurve(float constant)
             {
-                constantMin = constant;
                 constantMax = constant;
-            }
-
-            public MinMaxCurve(float min, float max)
-            {
-                constantMin = min;
-                constantMax = max;
-            }
-
-            public float constant
-            {
-                get { return constantMax; }
-                set { constantMin = constantMax = value; }
-            }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
             }
         }
 
@@ -43,27 +24,10 @@ namespace UnityEngine
             public Color colorMin;
             public Color colorMax;
 
-            public MinMaxGradient(Color color)
-            {
-                colorMin = color;
-                colorMax = color;
-            }
-
             public MinMaxGradient(Color min, Color max)
             {
                 colorMin = min;
                 colorMax = max;
-            }
-
-            public Color color
-            {
-                get { return colorMax; }
-                set { colorMin = colorMax = value; }
-            }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
             }
         }
 
@@ -80,7 +44,6 @@ namespace UnityEngine
             public MinMaxCurve startLifetime
             {
                 get { return system.m_StartLifetime; }
-                set { system.m_StartLifetime = value; }
             }
 
             public MinMaxGradient startColor
@@ -97,7 +60,7 @@ namespace UnityEngine
         }
 
         [SerializeField] MinMaxCurve m_StartLifetime = new MinMaxCurve(5f);
-        [SerializeField] MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
+        [SerializeField] MinMaxGradient m_StartColor = new MinMaxGradient(Color.white, Color.white);
         [SerializeField] float m_SimulationSpeed = 1f;
         bool playing;
 
@@ -121,17 +84,12 @@ namespace UnityEngine
             playing = false;
         }
 
-        // Particles are only counted, not simulated.
-        public int particleCount { get; private set; }
-
         public void Emit(int count)
         {
-            particleCount += count;
         }
 
         public void Clear()
         {
-            particleCount = 0;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace UnityEngine
                     .FirstOrDefault(f => Path.GetExtension(f) != ".json" && Path.GetExtension(f) != ".meta");
                 if (file != null)
                 {
-                    result = new AudioClip { length = WavLength(file) };
+                    result = new AudioClip();
                 }
             }
             if (result == null)
@@ -55,25 +55,6 @@ namespace UnityEngine
             result.name = Path.GetFileName(path);
             loaded[path] = result;
             return (T)result;
-        }
-
-        // Seconds of sound in a PCM WAV file (0 for anything else).
-        static float WavLength(string file)
-        {
-            byte[] b = File.ReadAllBytes(file);
-            if (b.Length < 44 || b[0] != 'R' || b[8] != 'W')
-            {
-                return 0f;
-            }
-            int byteRate = BitConverter.ToInt32(b, 28);
-            for (int i = 12; i + 8 <= b.Length; i += 8 + BitConverter.ToInt32(b, i + 4))
-            {
-                if (b[i] == 'd' && b[i + 1] == 'a' && b[i + 2] == 't' && b[i + 3] == 'a')
-                {
-                    return byteRate > 0 ? BitConverter.ToInt32(b, i + 4) / (float)byteRate : 0f;
-                }
-            }
-            return 0f;
         }
 
         // Loaded assets end (a kept reference then compares equal to null) and are forgotten.

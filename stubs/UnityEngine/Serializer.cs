@@ -103,21 +103,11 @@ namespace UnityEngine
             return made;
         }
 
-        // Instantiate: a GameObject tree (from a GameObject or one of its components) is copied whole;
-        // other objects get a copy of their kept fields.
+        // Instantiate: the GameObject tree of a GameObject or of one of its components is copied whole.
         internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
-            GameObject root = original as GameObject ?? (original as Component)?.gameObject;
+            GameObject root = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            if (root == null)
-            {
-                Type ot = original.GetType();
-                var made = (Object)(ot.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(ot, true) : FormatterServices.GetUninitializedObject(ot));
-                CopyFields(original, made, map);
-                made.name = original.name + "(Clone)";
-                return made;
-            }
             GameObject copyRoot = CopyTree(root, map);
             copyRoot.name = root.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
@@ -148,10 +138,10 @@ namespace UnityEngine
         {
             Transform st = src.transform;
             Transform tt = st is RectTransform srt
-                ? new RectTransform { anchorMin = srt.anchorMin, anchorMax = srt.anchorMax, pivot = srt.pivot, sizeDelta = srt.sizeDelta }
+                ? new RectTransform { sizeDelta = srt.sizeDelta }
                 : new Transform();
             tt.localPosition = st.localPosition;
-            tt.localRotation = st.localRotation;
+            tt.localRot = st.localRot;
             tt.localScale = st.localScale;
             var copy = new GameObject(src.name, tt, src.activeSelf) { tag = src.tag };
             map[src] = copy;

@@ -1,35 +1,21 @@
 // Stand-in for the Unity engine's Transform and RectTransform (UnityEngine): the object tree and placement.
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform parentTrs;
         readonly List<Transform> children = new List<Transform>();
-        Quaternion localRot = Quaternion.identity;
+        internal Quaternion localRot = Quaternion.identity;
 
         public Vector3 localPosition { get; set; }
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Quaternion localRotation
-        {
-            get { return localRot; }
-            set { localRot = value.Normalized(); }
-        }
-
         public Transform parent
         {
             get { return parentTrs; }
-            set { SetParent(value, true); }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
         }
 
         public Vector3 position
@@ -41,7 +27,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentTrs == null ? localRot : parentTrs.rotation * localRot; }
-            set { localRotation = parentTrs == null ? value : Quaternion.Inverse(parentTrs.rotation) * value.Normalized(); }
+            set { localRot = (parentTrs == null ? value : Quaternion.Inverse(parentTrs.rotation) * value.Normalized()).Normalized(); }
         }
 
         public Vector3 eulerAngles
@@ -105,11 +91,6 @@ namespace UnityEngine
             parentTrs = null;
         }
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public int GetSiblingIndex()
         {
             return parentTrs == null ? 0 : parentTrs.children.IndexOf(this);
@@ -131,11 +112,6 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToList().GetEnumerator();
-        }
-
         internal IEnumerable<Transform> Children()
         {
             return children;
@@ -154,51 +130,20 @@ namespace UnityEngine
         }
     }
 
-    // Placement inside a parent rectangle: anchors and pivot place the rect; anchoredPosition is the
-    // pivot's offset from the anchor point (the lerp of the anchors by the pivot) in the parent rect.
+    // A rect centred on its position (centred anchors and pivot): anchoredPosition is the local position.
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-
-        Vector2 AnchorPoint()
-        {
-            if (!(parent is RectTransform p))
-            {
-                return Vector2.zero;
-            }
-            Rect pr = p.rect;
-            Vector2 a = anchorMin + Vector2.Scale(anchorMax - anchorMin, pivot);
-            return new Vector2(pr.x + pr.width * a.x, pr.y + pr.height * a.y);
-        }
 
         public Vector2 anchoredPosition
         {
-            get { return (Vector2)localPosition - AnchorPoint(); }
-            set
-            {
-                Vector2 p = value + AnchorPoint();
-                localPosition = new Vector3(p.x, p.y, localPosition.z);
-            }
+            get { return localPosition; }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
         public Rect rect
         {
-            get
-            {
-                Vector2 size = sizeDelta;
-                if (parent is RectTransform p && anchorMin != anchorMax)
-                {
-                    Rect pr = p.rect;
-                    size += Vector2.Scale(anchorMax - anchorMin, new Vector2(pr.width, pr.height));
-                }
-                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-            }
+            get { return new Rect(-0.5f * sizeDelta.x, -0.5f * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
         }
     }
 }

@@ -5,15 +5,12 @@ namespace VoxelBusters.NativePlugins
 {
     public class Alert
     {
-        private Action onPositive, onNeutral;
+        private Action onPositive;
 
         /// <summary>Test hook: the alert on screen, or null.</summary>
         public static Alert Current { get; private set; }
 
         public string Title { get; }
-        public string Message { get; }
-        public string PositiveButton { get; private set; }
-        public string NeutralButton { get; private set; }
 
         static Alert()
         {
@@ -23,20 +20,16 @@ namespace VoxelBusters.NativePlugins
         public Alert(string title, string message)
         {
             Title = title;
-            Message = message;
         }
 
         public Alert SetPositiveButton(string text, Action onClick)
         {
-            PositiveButton = text;
             onPositive = onClick;
             return this;
         }
 
         public Alert SetNeutralButton(string text, Action onClick)
         {
-            NeutralButton = text;
-            onNeutral = onClick;
             return this;
         }
 
@@ -48,22 +41,11 @@ namespace VoxelBusters.NativePlugins
         /// <summary>Test hook: the player presses the positive button.</summary>
         public void PressPositive()
         {
-            Close(onPositive);
-        }
-
-        /// <summary>Test hook: the player presses the neutral button.</summary>
-        public void PressNeutral()
-        {
-            Close(onNeutral);
-        }
-
-        private void Close(Action onClick)
-        {
             if (Current == this)
             {
                 Current = null;
             }
-            onClick?.Invoke();
+            onPositive?.Invoke();
         }
     }
 }

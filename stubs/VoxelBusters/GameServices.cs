@@ -6,9 +6,7 @@ namespace VoxelBusters.NativePlugins
 {
     public enum eLeaderboardTimeScope
     {
-        TODAY,
-        WEEK,
-        ALL_TIME
+        WEEK
     }
 
     public class Score

@@ -7,7 +7,6 @@ namespace VoxelBusters.NativePlugins
     [Flags]
     public enum NotificationType
     {
-        None = 0,
         Badge = 1,
         Sound = 2,
         Alert = 4
@@ -15,13 +14,7 @@ namespace VoxelBusters.NativePlugins
 
     public enum eNotificationRepeatInterval
     {
-        NONE,
-        MINUTE,
-        HOUR,
-        DAY,
-        WEEK,
-        MONTH,
-        YEAR
+        NONE
     }
 
     public class CrossPlatformNotification
@@ -50,27 +43,20 @@ namespace VoxelBusters.NativePlugins
 
     public class NotificationService
     {
-        private int nextId;
-
         /// <summary>Test hook: the local notifications scheduled and not cancelled.</summary>
         public List<CrossPlatformNotification> ScheduledNotifications { get; } = new List<CrossPlatformNotification>();
 
-        /// <summary>Test hook: the notification types the player was asked to allow.</summary>
-        public NotificationType RegisteredTypes { get; private set; }
-
         public void RegisterNotificationTypes(NotificationType types)
         {
-            RegisteredTypes = types;
         }
 
         public void RegisterForRemoteNotifications()
         {
         }
 
-        public string ScheduleLocalNotification(CrossPlatformNotification notification)
+        public void ScheduleLocalNotification(CrossPlatformNotification notification)
         {
             ScheduledNotifications.Add(notification);
-            return (++nextId).ToString();
         }
 
         public void CancelAllLocalNotification()

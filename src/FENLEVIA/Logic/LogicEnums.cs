@@ -40,7 +40,6 @@ namespace FENLEVIA.Logic
 
     public enum LaserDir
     {
-        Width,
         Height,
     }
 

@@ -1,27 +1,13 @@
 // Stand-in for the Unity engine's UI graphics (UnityEngine.UI: Graphic, MaskableGraphic, Image, Text, RawImage,
 // VertexHelper): they hold what they would draw; nothing is rendered.
-using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
-    // Mesh data a graphic would fill to be drawn.
+    // Mesh data a graphic would fill to be drawn; nothing is drawn here, so it holds none.
     public class VertexHelper
     {
-        readonly List<Vector3> positions = new List<Vector3>();
-
-        public int currentVertCount
-        {
-            get { return positions.Count; }
-        }
-
-        public void AddVert(Vector3 position)
-        {
-            positions.Add(position);
-        }
-
         public void Clear()
         {
-            positions.Clear();
         }
     }
 
@@ -29,7 +15,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Material m_Material;
-        [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color
         {
@@ -43,21 +28,9 @@ namespace UnityEngine.UI
             set { m_Material = value; }
         }
 
-        public bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
-
-        // Fills the mesh with the four corners of the graphic's rect.
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {
             vh.Clear();
-            Rect r = ((RectTransform)transform).rect;
-            vh.AddVert(new Vector3(r.xMin, r.yMin));
-            vh.AddVert(new Vector3(r.xMin, r.yMax));
-            vh.AddVert(new Vector3(r.xMax, r.yMax));
-            vh.AddVert(new Vector3(r.xMax, r.yMin));
         }
     }
 
