@@ -459,7 +459,9 @@ namespace Game.Tests
                 "buyButtonStarCostText", Txt(ot), "adButtonAni", Ani("AdButtonAni"), "coinButtonAni", Ani("CoinButtonAni"));
 
             var tuto = Popup<TutorialPopup>();
-            Set(tuto, "tutoGroups", new[] { Add<CanvasGroup>("Page1", tuto.transform), Add<CanvasGroup>("Page2", tuto.transform) });
+            var pages = new[] { Add<CanvasGroup>("Page1", tuto.transform), Add<CanvasGroup>("Page2", tuto.transform) };
+            pages[1].alpha = 0f;
+            Set(tuto, "tutoGroups", pages);
 
             Dict(pm, "popupDic", PopupType.DailyRewardPopup, daily, PopupType.PausePopup, Popup<PausePopup>(), PopupType.SettingPopup, setting,
                 PopupType.ShopPopup, shop, PopupType.ShapeUnlockPopup, unlock, PopupType.GameOverAdPopup, over, PopupType.TutorialPopup, tuto);

@@ -33,8 +33,6 @@ namespace Game.Tests
             var f = SceneFixture.Launch();
             var popup = (TutorialPopup)f.Popups.GetPopup(PopupType.TutorialPopup);
             var pages = Get<CanvasGroup[]>(popup, "tutoGroups");
-            // The popup prefab keeps its second page hidden until its turn.
-            pages[1].alpha = 0f;
             f.Play(tutorial: true);
             Assert.True(f.Until(() => Settled(f)));
 
