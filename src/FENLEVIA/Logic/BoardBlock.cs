@@ -15,16 +15,7 @@ namespace FENLEVIA.Logic
 
         public bool isLocked;
 
-        private RectTransform _rectTrs;
-        public RectTransform rectTrs
-        {
-            get
-            {
-                if (_rectTrs == null)
-                    _rectTrs = GetComponent<RectTransform>();
-                return _rectTrs;
-            }
-        }
+        public RectTransform rectTrs => GetComponent<RectTransform>();
 
         public void InitBlock(Color color)
         {

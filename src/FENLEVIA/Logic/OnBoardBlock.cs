@@ -23,16 +23,7 @@ namespace FENLEVIA.Logic
         public int tempShapeId { get; protected set; }
         protected Sprite oriSprite;
 
-        private RectTransform _rectTrs;
-        public RectTransform rectTrs
-        {
-            get
-            {
-                if (_rectTrs == null)
-                    _rectTrs = GetComponent<RectTransform>();
-                return _rectTrs;
-            }
-        }
+        public RectTransform rectTrs => GetComponent<RectTransform>();
 
         public virtual void InitOnBoardBlock(int shapeID, Sprite shapeSprite)
         {
