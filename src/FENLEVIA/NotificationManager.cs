@@ -21,13 +21,12 @@ namespace FENLEVIA
 			
 			// 알림 허용시켜주기 권한부여
 			NPBinding.NotificationService.RegisterNotificationTypes(NotificationType.Alert | NotificationType.Badge | NotificationType.Sound);
+			_isInit = true;
 			CancelAll();
 			NPBinding.NotificationService.RegisterForRemoteNotifications();
 
 			
 			SetLocalNotifications();
-			
-			_isInit = true;
 		}
 		
 		

@@ -20,13 +20,14 @@ namespace Game.Tests
         // Two holes in each row and column, no 3x3 room: only small shapes fit.
         const string Holes = ".###.###/#.###.##/##.###.#/###.###./.###.###/#.###.##/##.###.#/###.###.";
 
-        /// <summary>Launches and starts a round from a saved one: rows of '#' (block), 'B' (bomb), '.' (empty), tray shape ids (+100: turned right once).</summary>
-        static SceneFixture Round(string rows, int[] tray, System.Action setup = null)
+        /// <summary>Launches and starts a round from a saved one: rows of '#' (block), 'B' (bomb), '.' (empty), tray shape ids (+100: turned right once), lines cleared so far.</summary>
+        static SceneFixture Round(string rows, int[] tray, System.Action setup = null, int lines = 0)
         {
             var f = SceneFixture.Launch();
             f.CloseAllPopups();
             var s = new GameSituation();
             s.ResetGameSituation(SdbInstance<GameSetting>.Get().changeCount);
+            s.saveInGameData.breakLineCount = lines;
             string[] r = rows.Split('/');
             for (int y = 0; y < 8; y++)
                 for (int x = 0; x < 8; x++)
@@ -211,6 +212,17 @@ namespace Game.Tests
             Assert.True(Drop(f, 2, 3, 4));
             Assert.Equal(3, f.Tray.Count);
             Assert.All(f.Tray, s => Assert.Contains(s.shapeID, new[] { 5, 6 }));
+        }
+
+        [Fact]
+        public void ShapeSupply_ShippedData_ClearingToTheFirstThresholdShowsItsShapeUnlocked()
+        {
+            ShapeData first = SdbInstance<ShapeArray>.Get().shapes.Where(s => s.requireLine > 0).OrderBy(s => s.requireLine).First();
+            var f = Round("#######./......../......../......../......../......../......../........", [0, 0, 0], lines: first.requireLine - 1);
+
+            Assert.True(Drop(f, 0, 7, 0));
+            Assert.True(f.Until(() => f.TopPopup == PopupType.ShapeUnlockPopup, 3f));
+            Assert.Equal(first.shapeId, Get<Shape>(f.Popups.GetPopup(PopupType.ShapeUnlockPopup), "showShape").shapeID);
         }
 
         /// <summary>Lands the single in the Holes board: nothing in the tray fits any more, the revive popup opens.</summary>

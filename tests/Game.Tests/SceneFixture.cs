@@ -29,6 +29,7 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
 using static Game.Tests.TestUtil;
 
 namespace Game.Tests
@@ -89,10 +90,15 @@ namespace Game.Tests
                 EngineHost.SendApplicationQuit();
             EngineHost.ReloadPlayerPrefs();
             var kept = Enum.GetNames(typeof(DataType)).Where(PlayerPrefs.HasKey).ToDictionary(k => k, k => PlayerPrefs.GetString(k));
+            // The device keeps the scheduled notifications and the badge too.
+            var pushes = NPBinding.NotificationService.ScheduledNotifications.ToList();
+            int badge = NPBinding.Utility.BadgeNumber;
             var f = Build();
             foreach (var pair in kept)
                 PlayerPrefs.SetString(pair.Key, pair.Value);
             PlayerPrefs.Save();
+            NPBinding.NotificationService.ScheduledNotifications.AddRange(pushes);
+            NPBinding.Utility.SetApplicationIconBadgeNumber(badge);
             return f.Start();
         }
         #endregion

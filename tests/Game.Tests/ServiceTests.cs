@@ -314,11 +314,25 @@ namespace Game.Tests
 
         #region Notifications and rate prompt
         [Fact]
-        public void Background_SchedulesNotifications_ReturnCancelsAndClearsBadge_QuitReschedules()
+        public void Start_ClearsLastSessionsNotificationsAndBadge_ReturnCancels_BackgroundAndQuitReschedule()
         {
             var f = SceneFixture.Launch();
             int[] days = Setting.localPushDayIntervals;
+            EngineHost.SendApplicationQuit();
+            var old = Pushes.ToList();
+            Assert.Equal(days.Length, old.Count);
+            NPBinding.Utility.SetApplicationIconBadgeNumber(1);
+
+            // The quit is sent already; the start clears what the last session left.
+            f = f.Relaunch(quit: false);
+            Assert.Equal(0, NPBinding.Utility.BadgeNumber);
+            Assert.Equal(days.Length, Pushes.Count);
+            Assert.DoesNotContain(Pushes, old.Contains);
+
+            NPBinding.Utility.SetApplicationIconBadgeNumber(1);
+            EngineHost.SendApplicationPause(false);
             Assert.Empty(Pushes);
+            Assert.Equal(0, NPBinding.Utility.BadgeNumber);
 
             EngineHost.SendApplicationPause(true);
             Assert.Equal(days.Length, Pushes.Count);
@@ -329,11 +343,6 @@ namespace Game.Tests
                 Assert.Equal(ScriptLocalization.push1, Pushes[i].AlertBody);
             }
 
-            NPBinding.Utility.SetApplicationIconBadgeNumber(1);
-            EngineHost.SendApplicationPause(false);
-            Assert.Empty(Pushes);
-            Assert.Equal(0, NPBinding.Utility.BadgeNumber);
-
             EngineHost.SendApplicationQuit();
             Assert.Equal(days.Length, Pushes.Count);
         }
@@ -341,8 +350,11 @@ namespace Game.Tests
         [Fact]
         public void NotificationIntervals_FollowSetting_AndQuitAfterBackgroundDoesNotDouble()
         {
-            var f = SceneFixture.Launch();
+            var f = SceneFixture.Build();
             Setting.localPushDayIntervals = new[] { 2, 30 };
+            f.Start();
+            Assert.Equal(new[] { 2, 30 }, Pushes.Select(p => (int)Math.Round((p.FireDate - DateTime.Now).TotalDays)));
+            EngineHost.SendApplicationPause(false);
             EngineHost.SendApplicationPause(true);
             Assert.Equal(new[] { 2, 30 }, Pushes.Select(p => (int)Math.Round((p.FireDate - DateTime.Now).TotalDays)));
             EngineHost.SendApplicationQuit();

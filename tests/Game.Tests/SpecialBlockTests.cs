@@ -103,28 +103,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Gauge_ClearedLinesFillIt_AtMaxItResetsAndABombFliesOntoAnInnerNormalBlock()
+        public void Gauge_ClearedLinesFillIt_AtMaxItResetsAndAfterTwoBombsARangeBombFliesOntoAnInnerNormalBlock()
         {
             var f = Resume("o......o/.o.....o/..o....o/.......o/ooooooo./.......o/......oo/.......o",
-                new[] { Shape(0), Shape(4) }, gs => gs.saveInGameData.specialGaugeCount = 8);
+                new[] { Shape(0), Shape(4) }, gs => { gs.saveInGameData.specialGaugeCount = 8; gs.spawnBoomCount.val = 2; });
             var gauge = Get<SpecialGauge>(f.Game, "_specialGauge");
 
             Assert.True(f.Drag(f.Slot(0), 7, 4));
             Assert.Equal(0, f.Data.SpecialGaugeCount);
             f.Wait(2.5f);
             string board = Board(f.Board.GetSaveBoardData());
-            Assert.Single(board, c => c == 'B');
+            Assert.Single(board, c => c == 'R');
             // One of the inner normal blocks (1,1), (2,2), (6,6); edge blocks only when no inner one is left.
-            Assert.Contains(board.IndexOf('B'), new[] { 10, 20, 60 });
+            Assert.Contains(board.IndexOf('R'), new[] { 10, 20, 60 });
             Settle(f, board);
-            Assert.IsType<BoomBlock>(f.Board.GetBlockByOnBoard(new IntVec2(board.IndexOf('B') % 9, board.IndexOf('B') / 9)));
+            Assert.IsType<BoomRangeBlock>(f.Board.GetBlockByOnBoard(new IntVec2(board.IndexOf('R') % 9, board.IndexOf('R') / 9)));
             Assert.Equal(0f, Get<Image>(gauge, "_guageImage").fillAmount);
-            Assert.Equal(0, f.Game.spawnBoomCount);
 
             EngineHost.SendApplicationPause(true);
             var saved = FastJson.Deserialize<GameSituation>(PlayerPrefs.GetString("GameSituation"));
             Assert.Equal(board, Board(saved.boardData));
             Assert.Equal(0, saved.saveInGameData.specialGaugeCount);
+            Assert.Equal(3, saved.spawnBoomCount.val);
         }
 
         [Fact]
@@ -192,8 +192,9 @@ namespace Game.Tests
         public void UseAbility_RangeBombOnThirdAndEverySixthAfter_NothingWithoutANormalBlock()
         {
             var f = Resume("......../.o.o.o../......../.o.o.o../......../.o....../......../........",
-                new[] { Shape(0) }, gs => gs.spawnBoomCount.val = 3);
-            foreach (var (count, kind) in new[] { (3, 'R'), (0, 'B'), (2, 'B'), (4, 'B'), (8, 'B'), (9, 'R'), (15, 'R') })
+                new[] { Shape(0) });
+            // The bombs spawned before this one, and the kind this one is.
+            foreach (var (count, kind) in new[] { (2, 'R'), (0, 'B'), (1, 'B'), (3, 'B'), (7, 'B'), (8, 'R'), (14, 'R') })
             {
                 f.Game.spawnBoomCount = count;
                 string before = Board(f.Board.GetSaveBoardData());

@@ -773,10 +773,11 @@ namespace FENLEVIA.Logic
 
             //보드의 블록 준비.
             OnBlockType blockType = OnBlockType.BoomBlock;
-            // The bomb type depends on spawnBoomCount: the third spawn and every sixth one after
+            // Each spawned bomb is counted first; the third spawn and every sixth one after
             // it become a range bomb. With start 3 and interval 6, counts 3, 9, 15 and 21 give
             // BoomRangeBlock, while 4, 8 and 10 give BoomBlock. Counts below 3 are always a plain
             // bomb.
+            spawnBoomCount++;
             int spawnCount = InGameController.Instance.spawnBoomCount;
             if(spawnCount == _boomRangeStartTime)
             {
