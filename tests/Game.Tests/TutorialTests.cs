@@ -27,8 +27,10 @@ namespace Game.Tests
 
         static bool Settled(SceneFixture f) => f.Tray.All(s => s.showRoutine == null) && !f.Board.isBoardAnimating;
 
-        [Fact]
-        public void FirstRound_PlaysTutorialByFingerThenHandsOverToNormalPlay()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void FirstRound_PlaysTutorialByFingerThenHandsOverToNormalPlay(bool pressWhileOpening)
         {
             var f = SceneFixture.Launch();
             var popup = (TutorialPopup)f.Popups.GetPopup(PopupType.TutorialPopup);
@@ -67,15 +69,27 @@ namespace Game.Tests
             Assert.True(f.Drag(f.Slot(2), 3, 4));
             Assert.True(f.Until(() => Cells(f) == "......../......../......../##B...##/......../###...##/......../........"));
 
-            // Closing popup: page one, page two after five seconds, a press closes it at once.
-            Assert.True(f.Until(() => popup.isShown));
-            Assert.Equal(new[] { 1f, 0f }, pages.Select(p => p.alpha));
-            f.Wait(5f);
-            Assert.Equal(new[] { 0f, 1f }, pages.Select(p => p.alpha));
-            popup.OnPressedTutorialPopup();
-            f.Frames(2);
-            Assert.False(popup.isShown);
+            // Closing popup: page one, page two after five seconds, a press closes it at once;
+            // a press while it still opens closes it once it is shown.
+            Assert.True(f.Until(() => f.TopPopup == PopupType.TutorialPopup));
+            if (pressWhileOpening)
+            {
+                Assert.False(popup.isShown);
+                popup.OnPressedTutorialPopup();
+            }
+            else
+            {
+                Assert.True(f.Until(() => popup.isShown));
+                Assert.Equal(new[] { 1f, 0f }, pages.Select(p => p.alpha));
+                f.Wait(5f);
+                Assert.Equal(new[] { 0f, 1f }, pages.Select(p => p.alpha));
+                popup.OnPressedTutorialPopup();
+                f.Frames(2);
+                Assert.False(popup.isShown);
+            }
             Assert.True(f.Until(() => f.TopPopup == null, 1f));
+            // No interstitial during the lesson.
+            Assert.Empty(IronSource.Agent.ShownInterstitials);
 
             // Normal play: three random shapes, all free, buttons and back key back, nothing kept from the lesson.
             Assert.True(f.Until(f.TrayReady));

@@ -129,7 +129,7 @@ namespace FENLEVIA.Logic
         /// <summary>
         /// A clear scores breakLineScores[n - 1] for n lines, each special block that went off
         /// counting as one more line (past the table's end, its last entry). Cleared lines add to
-        /// the line count and fill the gauge.
+        /// the line count and fill the gauge; outside the tutorial they make interstitials due.
         /// </summary>
         public void AddScoreLine(int lineCount, int specialCount)
         {
@@ -141,7 +141,7 @@ namespace FENLEVIA.Logic
             BreakLineCount += lineCount;
             SpecialGaugeCount += lineCount;
 
-            if (interIntervalStart > 0 && interInterval > 0 && breakLineCount >= nextInterLine)
+            if (!isTutorial && interIntervalStart > 0 && interInterval > 0 && breakLineCount >= nextInterLine)
             {
                 while (nextInterLine <= breakLineCount)
                     nextInterLine += interInterval;

@@ -242,11 +242,13 @@ namespace FENLEVIA.Tutorial
 
         bool isSkip;
 
-        // Ends after time seconds, or at once when the popup was skipped.
+        // Ends after time seconds, or when the popup was skipped and is shown: while it opens,
+        // the popup manager would drop the close that follows.
         IEnumerator WaitFor(float time)
         {
+            PopupBase popup = Singleton<PopupManager>.Instance.GetPopup(PopupType.TutorialPopup);
             float endTime = Time.time + time;
-            while (!isSkip && Time.time < endTime)
+            while (Time.time < endTime && !(isSkip && popup.isShown))
                 yield return null;
         }
     }
