@@ -74,6 +74,9 @@ namespace FENLEVIA
         IEnumerator ChangeSceneRoutine(SceneType newSceneType)
         {
             IsTransition = true;
+            // The back key is off while the old scene animates out and the new one in, and is
+            // restored before ShowDone. ShowFirstScene leaves it untouched.
+            BackKeyManager.Instance.isEnable = false;
 
             SceneBase curScene = sceneDic[currSceneType];
             SceneBase newScene = sceneDic[newSceneType];
@@ -86,9 +89,6 @@ namespace FENLEVIA
             curScene.DismissDone();
 
             currSceneType = newSceneType;
-            // The back key is off while the new scene animates in and is restored before ShowDone.
-            // ShowFirstScene leaves it untouched.
-            BackKeyManager.Instance.isEnable = false;
 
             yield return newScene.ShowWill();
 

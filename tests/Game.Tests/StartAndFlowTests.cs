@@ -197,7 +197,29 @@ namespace Game.Tests
         public void BackKey_DuringTransition_DoesNothing()
         {
             var f = SceneFixture.Launch();
-            f.Play();
+            f.CloseAllPopups();
+            f.User.isFirstTutorial.val = false;
+            // The title fading out for a round: no quit.
+            f.Title.OnPressedPlayButton();
+            f.PressBack();
+            Assert.Equal(SceneType.TitleScene, f.Scenes.currSceneType);
+            Assert.True(f.Until(f.TrayReady, 20f));
+            Assert.False(QuitAsked);
+            Assert.Null(f.TopPopup);
+
+            // The round fading out for the title: no Pause.
+            f.PressBack();
+            f.Wait(1f);
+            ((PausePopup)f.Popups.GetPopup(PopupType.PausePopup)).OnPressedPausePopupButton("GoHome");
+            f.Until(() => f.TopPopup == null);
+            Assert.Equal(SceneType.InGameScene, f.Scenes.currSceneType);
+            f.PressBack();
+            f.Until(() => !f.Scenes.IsTransition);
+            Assert.Null(f.TopPopup);
+            Assert.True(f.IsShown(f.Title));
+
+            f.Title.OnPressedPlayButton();
+            f.Until(f.TrayReady, 20f);
             f.EndRound();
             f.Result.OnPressedHomeButton();
             // Past the result's fade-out: the title is coming in.
