@@ -94,6 +94,7 @@ namespace Game.Tests
             // Normal play: three random shapes, all free, buttons and back key back, nothing kept from the lesson.
             Assert.True(f.Until(f.TrayReady));
             Assert.False(f.Data.isTutorial);
+            Assert.Equal(0, f.Game.spawnBoomCount);
             Assert.Empty(f.Game.GetComponentsInChildren<TutorialController>());
             Assert.Equal(3, f.Tray.Count);
             Assert.All(f.Tray, s => Assert.True(s.isCanDrag && s.isCanRotate));

@@ -776,8 +776,9 @@ namespace FENLEVIA.Logic
             // Each spawned bomb is counted first; the third spawn and every sixth one after
             // it become a range bomb. With start 3 and interval 6, counts 3, 9, 15 and 21 give
             // BoomRangeBlock, while 4, 8 and 10 give BoomBlock. Counts below 3 are always a plain
-            // bomb.
-            spawnBoomCount++;
+            // bomb. The tutorial's bomb is not counted, as nothing of its round is kept.
+            if(!InGameData.Instance.isTutorial)
+                spawnBoomCount++;
             int spawnCount = InGameController.Instance.spawnBoomCount;
             if(spawnCount == _boomRangeStartTime)
             {
