@@ -218,8 +218,7 @@ namespace Game.Tests
             Assert.Null(f.TopPopup);
             Assert.True(f.IsShown(f.Title));
 
-            f.Title.OnPressedPlayButton();
-            f.Until(f.TrayReady, 20f);
+            f.Play();
             f.EndRound();
             f.Result.OnPressedHomeButton();
             // Past the result's fade-out: the title is coming in.
