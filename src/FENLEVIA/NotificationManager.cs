@@ -93,6 +93,7 @@ namespace FENLEVIA
 			
 			if (pause)
 			{
+				CancelAll();
 				SetLocalNotifications();
 			}
 			else

@@ -348,13 +348,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NotificationIntervals_FollowSetting_AndQuitAfterBackgroundDoesNotDouble()
+        public void NotificationIntervals_FollowSetting_AndBackgroundOrQuitDoesNotDouble()
         {
             var f = SceneFixture.Build();
             Setting.localPushDayIntervals = new[] { 2, 30 };
             f.Start();
             Assert.Equal(new[] { 2, 30 }, Pushes.Select(p => (int)Math.Round((p.FireDate - DateTime.Now).TotalDays)));
-            EngineHost.SendApplicationPause(false);
+            // Straight to the background after the start: the start's set is replaced, not added to.
             EngineHost.SendApplicationPause(true);
             Assert.Equal(new[] { 2, 30 }, Pushes.Select(p => (int)Math.Round((p.FireDate - DateTime.Now).TotalDays)));
             EngineHost.SendApplicationQuit();
