@@ -24,7 +24,7 @@ namespace FENLEVIA
         /// One press does at most one thing, in this order: the cross interstitial on the title,
         /// then the top popup, then the scene.
         /// </summary>
-        private void FixedUpdate()
+        private void Update()
         {
             if (!Input.GetKeyDown(KeyCode.Escape)) return;
             

@@ -56,7 +56,8 @@ namespace UnityEngine
             return prefabs.TryGetValue(path, out Object p) ? p : null;
         }
 
-        // Runs frames: Start, Update, coroutines, Invokes, FrameTick, LateUpdate, FixedUpdate, then pending destroys.
+        // Runs frames: Start, FixedUpdate (once per fixed step of time passed: none or several a frame),
+        // Update, coroutines, Invokes, FrameTick, LateUpdate, then pending destroys.
         public static void Step(float deltaTime = 1f / 60f, int frames = 1)
         {
             for (int i = 0; i < frames; i++)
@@ -74,6 +75,11 @@ namespace UnityEngine
                         b.started = true;
                         b.CallMessage("Start");
                     }
+                }
+                while (Time.fixedTime + Time.fixedDeltaTime <= Time.timeAsDouble + 1e-5)
+                {
+                    Time.fixedTime += Time.fixedDeltaTime;
+                    Send(live, "FixedUpdate");
                 }
                 Send(live, "Update");
 
@@ -97,7 +103,6 @@ namespace UnityEngine
 
                 FrameTick?.Invoke(Time.deltaTime);
                 Send(live, "LateUpdate");
-                Send(live, "FixedUpdate");
 
                 foreach (Object obj in pendingDestroys.ToArray())
                 {

@@ -12,10 +12,14 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         internal static int frameCount;
+        // The engine's default physics step; fixedTime is where the fixed steps have reached.
+        internal const float fixedDeltaTime = 0.02f;
+        internal static double fixedTime;
 
         internal static void Reset()
         {
             timeAsDouble = 0;
+            fixedTime = 0;
             deltaTime = 0f;
             timeScale = 1f;
             frameCount = 0;
