@@ -403,11 +403,15 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(new int[0], 1)]
-        [InlineData(new[] { 1 }, 2)]
-        public void Change_GivesShapeThatFitsInSomeRotation_NotOnShowNorIgnored(int[] ignore, int id)
+        [InlineData(new int[0], new[] { 2, 102, 0 }, 1)]
+        [InlineData(new[] { 1 }, new[] { 2, 102, 0 }, 2)]
+        // The only shape that may come fits and is on show; the first one and the changed one don't fit.
+        [InlineData(new[] { 0, 1 }, new[] { 4, 102, 4 }, 2)]
+        // No shape that may come fits: the slot is refilled all the same.
+        [InlineData(new[] { 0, 1, 2 }, new[] { 2, 102, 0 }, -1)]
+        public void Change_GivesShapeThatFitsInSomeRotation_NotOnShowNorIgnored(int[] ignore, int[] tray, int id)
         {
-            var f = Round(".#######/.#######/.#######/########/########/########/########/########", [2, 102, 0],
+            var f = Round(".#######/.#######/.#######/########/########/########/########/########", tray,
                 () => SdbInstance<GameSetting>.Get().ignoreBlockIDs = ignore);
             Assert.False(f.Board.IsOverlapedShape(SdbInstance<ShapeArray>.Get().shapes[2].shapeArr, 1));
             Assert.True(f.Board.IsOverlapedShape(SdbInstance<ShapeArray>.Get().shapes[2].shapeArr, 2));
@@ -417,6 +421,9 @@ namespace Game.Tests
             SceneFixture.Child<BottomArea>(f.Game).OnPressedChangeButton();
             f.Slot(2).OnPointerDown(new PointerEventData(EventSystem.current));
             f.Until(f.TrayReady);
+            Assert.Equal(3, f.Tray.Count);
+            if (id < 0)
+                return;
             Assert.Equal(id, f.Slot(2).shapeID);
             Assert.Equal(1, f.Slot(2).blockArr.GetLength(0));
             Assert.True(Drop(f, 2, 0, 0));

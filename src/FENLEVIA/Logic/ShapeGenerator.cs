@@ -224,11 +224,11 @@ namespace FENLEVIA.Logic
         /// <summary>
         /// 아이템 사용으로 인한 블록 갱신
         /// </summary>
-        private void ReloadBlocks(Vector2 blockSpawnPos = new Vector2())
+        private void ReloadBlocks(Vector2? blockSpawnPos = null)
         {
-            // Vector2.zero stands for "refill the whole row". That only happens once every shape
-            // has been used. Any other position refills a single slot.
-            if (!IsEmptyList() && blockSpawnPos == Vector2.zero)
+            // No position stands for "refill the whole row". That only happens once every shape
+            // has been used. A position, the middle slot's zero included, refills a single slot.
+            if (!IsEmptyList() && blockSpawnPos == null)
             {
                 return;
             }
@@ -246,7 +246,7 @@ namespace FENLEVIA.Logic
             }
 
             // 리필을 다 뽑아 썼을 때
-            if (blockSpawnPos == Vector2.zero)
+            if (blockSpawnPos == null)
             {
                 for (int i = 0; i < blockCount; i++)
                 {
@@ -257,7 +257,7 @@ namespace FENLEVIA.Logic
             // 샤드 리필
             else
             {
-                Vector2 spawnPos = blockSpawnPos;
+                Vector2 spawnPos = blockSpawnPos.Value;
                 AddBlock(spawnPos, false, 999, -1, false, spawnBlockType);
             }
 
@@ -297,8 +297,8 @@ namespace FENLEVIA.Logic
             // 보드를 확인하여 생성하는 경우
             if (isCheckBoard)
             {
-                newData = GetShapeDataFromBoard(shapeID);
-                // newData is null when nothing can land, and this line then dereferences it.
+                // When nothing can land there is no landable shape to give, so a random one comes.
+                newData = GetShapeDataFromBoard(shapeID) ?? GetRandomShapeData();
                 rotIdx = gameBoard.GetCanRotIdx(newData);
                 legthWithBlocks = GetBlocksByShape(newData.shapeArr);
             }
@@ -557,6 +557,9 @@ namespace FENLEVIA.Logic
                         return curShapeData;
                     }
                 }
+
+                // Else any landable shape, even one on show.
+                canLandShape.AddRange(canLandShapeList);
             }
 
             // 위 조건 확인 결과로 현재 모형 리스트에서 가져오기
@@ -603,9 +606,8 @@ namespace FENLEVIA.Logic
             int maxBlock = 99;
             if (blockData == null)
             {
-                // The special block goes to cell index maxBlock, drawn from 0 to blockCount-1. It
-                // is placed only if the shape has more cells than that index.
-                maxBlock = Random.Range(0, blockCount);
+                // The special block goes to cell index maxBlock, drawn from the shape's cells.
+                maxBlock = Random.Range(0, blockLen);
 
                 for (int i = 0; i < blockLen; i++)
                 {
