@@ -30,6 +30,7 @@ namespace FENLEVIA
             CurrUiSkinType = GameDataManager2.userInfo_Cache.uiSkinType.val;
             // saveCache is false because the value was just loaded. The change runs over 0.1 s.
             ChangeUISkin(CurrUiSkinType, false,0.1f);
+            isInit = true;
         }
         #endregion
         #region SkinChange

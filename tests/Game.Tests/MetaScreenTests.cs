@@ -79,6 +79,11 @@ namespace Game.Tests
                 Assert.All(objects, s => Assert.True(skins[skin].skinDic[s.skinType] == s.GetComponent<Graphic>().color));
                 Assert.Equal(skin, Saved<UserInfo>(DataType.UserInfo).uiSkinType.val);
             }
+            // A skin object that loads later, with a popup or a scene, takes the current skin at once.
+            var label = new GameObject("Label").AddComponent<Text>().gameObject.AddComponent<SkinObject>();
+            label.skinType = UISkinObjectType.Text;
+            var copy = UnityEngine.Object.Instantiate(label, f.Title.transform, false);
+            Assert.True(skins[UISkinType.Day].skinDic[UISkinObjectType.Text] == copy.GetComponent<Graphic>().color);
 
             Open<ShopPopup>(f, PopupType.ShopPopup, () => f.Title.OnPressedBottomButtons("Shop"));
             f.CloseAllPopups();
