@@ -29,12 +29,14 @@ namespace FENLEVIA
         {
             base.PlayEffect(spawnPos, rotation, OnComplete, effectType);
 
-            // Pooled instances are reused, so positions, alpha and running tweens are reset before
-            // new tweens start.
+            // Pooled instances are reused, so positions, beam scales, alpha and running tweens are
+            // reset before new tweens start.
             upTrs.transform.localPosition = Vector2.zero;
             downTrs.transform.localPosition = Vector2.zero;
             upParticleTrs.transform.localPosition = Vector2.zero;
             downParticleTrs.transform.localPosition = Vector2.zero;
+            upTrs.transform.localScale = Vector3.one;
+            downTrs.transform.localScale = Vector3.one;
 
             upTrs.alpha = 1;
             downTrs.alpha = 1;

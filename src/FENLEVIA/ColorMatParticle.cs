@@ -7,13 +7,13 @@ namespace FENLEVIA
     public class ColorMatParticle : ParticleEffect
     {
         /// <summary>
-        /// Holds whatever GetComponent&lt;Material&gt; returns during PreInit.
+        /// The particle system's material, taken from its renderer during PreInit.
         /// </summary>
         private Material _mat;
         public override void PreInit()
         {
             base.PreInit();
-            _mat = GetComponent<Material>();
+            _mat = GetComponent<ParticleSystemRenderer>().material;
 
         }
 

@@ -1,8 +1,9 @@
-// Stand-in for the Unity engine's ParticleSystem (UnityEngine): keeps its play state and main settings; nothing is simulated.
+// Stand-in for the Unity engine's ParticleSystem (UnityEngine): keeps its play state and main settings, and its renderer's material; nothing is simulated.
 using System;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         // A value that may vary up to a bound.
@@ -91,5 +92,11 @@ namespace UnityEngine
         public void Clear()
         {
         }
+    }
+
+    // The renderer that comes with every particle system: keeps its material.
+    public sealed class ParticleSystemRenderer : Component
+    {
+        public Material material { get; set; }
     }
 }

@@ -42,11 +42,14 @@ namespace FENLEVIA.Logic
 			base.Release();
 
 			// Walks the list backwards because PushLaser removes each entry from boomLaserLiveList
-			// during the loop.
+			// during the loop. Lasers waiting for a late push are among them, so those pushes are
+			// dropped.
 			for (int i = boomLaserLiveList.Count - 1; i >= 0; i--)
 				PushLaser(boomLaserLiveList[i]);
 
 			boomLaserLiveList.Clear();
+			CancelInvoke("LatePush");
+			latePushQueue.Clear();
 		}
 
 		public BoomLaser PopLaser()
@@ -72,8 +75,6 @@ namespace FENLEVIA.Logic
 
 		private void LatePush()
 		{
-			// Release empties boomLaserLiveList but not this queue, so a pending LatePush still
-			// pushes its laser later.
 			if (latePushQueue.Count > 0)
 			{
 				var boomLaser = latePushQueue.Dequeue();
