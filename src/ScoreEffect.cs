@@ -63,6 +63,6 @@ public class ScoreEffect : EffectBase
 
     public override float GetEffectingTime()
     {
-        return 1.2f;
+        return 1.3f;
     }
 }

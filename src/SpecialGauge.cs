@@ -135,6 +135,8 @@ public class SpecialGauge : MonoBehaviour
                 // ALMOST FINISH
                 if (gaugeValue > 0 && _gaugeMax - gaugeValue < 3)
                 {    
+                    _graphic.DOKill();
+                    _graphic.localScale = Vector2.one;
                     _graphic.DOScale(new Vector3(0.95f, 0.95f, 0.95f), 0.3f).SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo);
                     SetAlmostParticles(true);
                 }

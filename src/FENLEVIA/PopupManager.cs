@@ -264,7 +264,7 @@ namespace FENLEVIA
             CancelInvoke("HideLoadingPopup");
             if (loadingPopupRoutine != null)
                 StopCoroutine(loadingPopupRoutine);
-            StartCoroutine(loadingPopup.HidePopup());
+            loadingPopupRoutine = StartCoroutine(loadingPopup.HidePopup());
         }
         #endregion
         #region Coroutine Util

@@ -58,8 +58,9 @@ namespace FENLEVIA.Base
                 PlayButtonAni(false);
             }
 
-            // The click sound plays on release, not on press, with a delay of 0.
-            Singleton<SoundManager>.Instance.PlayEffect(EffectSound.ButtonClick, 0f);
+            // The click sound plays on release over the button, not on press, with a delay of 0.
+            if (isPlayButtonClickSound)
+                Singleton<SoundManager>.Instance.PlayEffect(EffectSound.ButtonClick, 0f);
         }
 
         public void OnPointerEnter(PointerEventData eventData)

@@ -28,7 +28,7 @@ namespace FENLEVIA.Logic
         public void InitBoomLaser(LaserDir dir, int shapeID, Vector2 localPos)
         {
             base.Init();
-            transform.rotation = new Quaternion(0,0,0,0);
+            transform.rotation = Quaternion.identity;
 
             if (dir == LaserDir.Height)
             {

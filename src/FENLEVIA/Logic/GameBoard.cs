@@ -954,9 +954,9 @@ namespace FENLEVIA.Logic {
 		}
 
 		public void ShakeBoard(float delay = 0) {
-			// Earlier shake tweens are killed first so punches do not add up and push the board
-			// away from its resting spot.
-			transform.DOKill();
+			// Earlier shake tweens are completed and killed first, so punches do not add up and
+			// push the board away from its resting spot.
+			transform.DOKill(true);
 			transform.DOPunchPosition(new Vector3(UnityEngine.Random.Range(-50f, 50f), UnityEngine.Random.Range(-50f, 50f), 0f), 0.4f, 8).SetDelay(delay);
 		}
 

@@ -144,7 +144,7 @@ namespace FENLEVIA.Logic
             topAreaTrs.DOAnchorPosY(topAreaEndAnchorY, 0.3f).SetEase(Ease.OutBack);
             yield return bottomAreaTrs.DOAnchorPosY(bottomAreaEndAnchorY, 0.3f).SetEase(Ease.OutBack).WaitForCompletion();
 
-            yield return gameBoardTrs.DOLocalMoveX(0, 0.3f).SetEase(Ease.OutBack);
+            yield return gameBoardTrs.DOLocalMoveX(0, 0.3f).SetEase(Ease.OutBack).WaitForCompletion();
 
             yield return new WaitForSeconds(0.2f);
 

@@ -10,7 +10,7 @@ namespace FENLEVIA.Util
     {
         /// <summary>
         /// Builds a texture once at init from the assigned gradient subtype. It does nothing when
-        /// the RawImage or the source is missing.
+        /// the RawImage or the source is missing, or the subtype is not supported.
         /// </summary>
         [SerializeField] RWDTools.GTGradient source;
         Texture2D gradTexture;
@@ -24,10 +24,17 @@ namespace FENLEVIA.Util
             if (source is RWDTools.GTLinearGradient) gradTexture = RWDTools.GradientToolUtility.GenerateLinearGradientTexture(((RWDTools.GTLinearGradient)source));
             if (source is RWDTools.GTQuadGradient) gradTexture = RWDTools.GradientToolUtility.GenerateQuadGradientTexture(((RWDTools.GTQuadGradient)source));
             if (source is RWDTools.GTRadialGradient) gradTexture = RWDTools.GradientToolUtility.GenerateRadialGradientTexture(((RWDTools.GTRadialGradient)source));
+            if (gradTexture == null) return;
             // HideAndDontSave keeps the generated texture out of the hierarchy and out of scene
             // saves.
             gradTexture.hideFlags = HideFlags.HideAndDontSave;
             image.texture = gradTexture;
+        }
+
+        // The texture is kept out of the scene, so it goes with this component.
+        void OnDestroy()
+        {
+            if (gradTexture != null) Destroy(gradTexture);
         }
     }
 }
