@@ -215,14 +215,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShapeSupply_ShippedData_ClearingToTheFirstThresholdShowsItsShapeUnlocked()
+        public void ShapeSupply_ShippedData_ClearingToTheFirstThresholdShowsItsShapeUnlocked_ThenTheReviveOffer()
         {
             ShapeData first = SdbInstance<ShapeArray>.Get().shapes.Where(s => s.requireLine > 0).OrderBy(s => s.requireLine).First();
-            var f = Round("#######./......../......../......../......../......../......../........", [0, 0, 0], lines: first.requireLine - 1);
+            // The drop clears row 0 and leaves no room for the 3x3 squares.
+            var f = Round("#######." + Holes.Substring(8), [0, 7, 7], lines: first.requireLine - 1);
 
-            Assert.True(Drop(f, 0, 7, 0));
+            Assert.True(f.Drag(f.Slot(0), 7, 0));
             Assert.True(f.Until(() => f.TopPopup == PopupType.ShapeUnlockPopup, 3f));
             Assert.Equal(first.shapeId, Get<Shape>(f.Popups.GetPopup(PopupType.ShapeUnlockPopup), "showShape").shapeID);
+            // The unlock closes itself; the revive offer comes after it and waits for an answer.
+            var revive = f.Popups.GetPopup(PopupType.GameOverAdPopup);
+            Assert.True(f.Until(() => f.TopPopup == PopupType.GameOverAdPopup && revive.isShown, 8f));
+            f.Wait(3f);
+            Assert.Equal(PopupType.GameOverAdPopup, f.TopPopup);
+            Assert.True(revive.isShown);
         }
 
         /// <summary>Lands the single in the Holes board: nothing in the tray fits any more, the revive popup opens.</summary>

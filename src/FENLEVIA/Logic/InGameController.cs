@@ -402,6 +402,9 @@ namespace FENLEVIA.Logic
                     yield return gameBoard.ActivateAllBlockEach(false, 0.07f, 0.9f);
                     yield return shapeGenerator.ActivateAllBlockEach(false, 0.9f);
                     yield return new WaitForSeconds(0.5f);
+                    // A popup still up (a shape unlock closes itself) would close the revive offer as its own.
+                    while (PopupManager.Instance.popupStack.Count > 0)
+                        yield return null;
                     OnGameEnd(true);
                     break;
             }
