@@ -140,6 +140,12 @@ namespace Game.Tests
             Assert.True(f.Until(() => praise.activeSelf));
             Settle(f, "......../o......./......../......../......../......../o......o/........");
             Assert.Equal(1, f.Data.BreakLineCount);
+
+            // Two bombs in the cleared row, each in the other's blast: each goes off once.
+            f = Resume("......../......../......../......../ooBooBo./......../......../........", new[] { Shape(0), Shape(4) });
+            Assert.True(f.Drag(f.Slot(0), 7, 4));
+            Assert.Equal(1 + SdbInstance<GameSetting>.Get().gameScoreSetting.breakLineScores[2], f.Data.Score);
+            Settle(f, "......../......../......../......../......../......../......../........");
         }
 
         [Fact]
