@@ -168,6 +168,12 @@ namespace Game.Tests
                 new[] { Shape(0), Shape(4) });
             Assert.True(f.Drag(f.Slot(0), 7, 4));
             Settle(f, "......../o......./.......o/......../......../......../......../.......o");
+
+            // A bomb in a range bomb's blast goes off both ways too, as its wave shows it.
+            f = Resume("o.....o./......../......../......B./ooRoooo./......../......../.......o",
+                new[] { Shape(0), Shape(4) });
+            Assert.True(f.Drag(f.Slot(0), 7, 4));
+            Settle(f, "o......./......../......../......../......../......../......../........");
         }
 
         [Fact]

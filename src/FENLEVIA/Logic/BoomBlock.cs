@@ -30,6 +30,8 @@ namespace FENLEVIA.Logic
             // Marked first: the blast covers the bomb's own cell, and a used bomb is skipped there.
             isUsed = true;
             board.specialBlockCount++;
+            // A range bomb's blast sets off the bombs it reaches both ways, as its wave shows them.
+            bool isRange = this is BoomRangeBlock;
 
             if (boomDir == BoomDir.Width || boomDir == BoomDir.Both)
             {
@@ -37,7 +39,7 @@ namespace FENLEVIA.Logic
                 {
                     for (int x = 0; x < boardSize.x; x++)
                     {
-                        board.DestroyBlock(new IntVec2(x, y), BoomDir.Width, isFirstBreak);
+                        board.DestroyBlock(new IntVec2(x, y), isRange ? BoomDir.Both : BoomDir.Width, isFirstBreak);
                     }
                 }
             }
@@ -47,7 +49,7 @@ namespace FENLEVIA.Logic
                 {
                     for (int y = 0; y < boardSize.y; y++)
                     {
-                        board.DestroyBlock(new IntVec2(x, y), BoomDir.Height, isFirstBreak);
+                        board.DestroyBlock(new IntVec2(x, y), isRange ? BoomDir.Both : BoomDir.Height, isFirstBreak);
                     }
                 }
             }
