@@ -27,8 +27,7 @@ namespace FENLEVIA.Logic
 
         public virtual void OnDestoryBlock(GameBoard board, IntVec2 boardSize, IntVec2 pos, BoomDir boomDir, bool isFirstBreak)
         {
-            // Marked first: the blast covers the bomb's own cell, and a used bomb is skipped there.
-            isUsed = true;
+            // The board has marked it used, so its own blast skips its cell.
             board.specialBlockCount++;
             // A range bomb's blast sets off the bombs it reaches both ways, as its wave shows them.
             bool isRange = this is BoomRangeBlock;

@@ -493,7 +493,7 @@ namespace FENLEVIA.Logic {
 				boomBlockList.Clear();
 				Debug.Log($"[BOOM PROCESS] BOOM CNT: {bombList.Count}");
 				isFirstBreak = false;
-				// This round's bombs are marked at once, so one's blast does not queue another again.
+				// This round's bombs are marked used at once, so no blast of the round queues them again.
 				foreach (BoomInfo bomb in bombList) bomb.specBlock.isUsed = true;
 				for(int i = 0; i < bombList.Count; ++i) {
 					Debug.Log($"[BOOM POS]: {bombList[i].boomPos}");
