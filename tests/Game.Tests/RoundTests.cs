@@ -420,8 +420,8 @@ namespace Game.Tests
         {
             var f = Round(".#######/.#######/.#######/########/########/########/########/########", tray,
                 () => SdbInstance<GameSetting>.Get().ignoreBlockIDs = ignore);
-            Assert.False(f.Board.IsOverlapedShape(SdbInstance<ShapeArray>.Get().shapes[2].shapeArr, 1));
-            Assert.True(f.Board.IsOverlapedShape(SdbInstance<ShapeArray>.Get().shapes[2].shapeArr, 2));
+            Assert.False(f.Board.CanPlaceShape(SdbInstance<ShapeArray>.Get().shapes[2].shapeArr, 1));
+            Assert.True(f.Board.CanPlaceShape(SdbInstance<ShapeArray>.Get().shapes[2].shapeArr, 2));
             Assert.True(f.Slot(0).blockArr[0, 0].blockBG.color.a < 0.5f);
             Assert.Equal(1f, f.Slot(1).blockArr[0, 0].blockBG.color.a);
 

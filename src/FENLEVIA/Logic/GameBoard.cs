@@ -149,7 +149,7 @@ namespace FENLEVIA.Logic {
 					// Rows of the data arrays map to board x and columns to board y here (the
 					// position is built as (y, x)), so the data must be square or indexing runs
 					// past the board.
-					InitBlock(new IntVec2(y, x), (OnBlockType)(blockTypeData == null ? 1 : blockTypeData[x, y]), shapeIdData == null ? 0 : shapeIdData[x, y]);
+					InitBlock(new IntVec2(y, x), blockTypeData == null ? OnBlockType.NormalBlock : (OnBlockType)blockTypeData[x, y], shapeIdData == null ? 0 : shapeIdData[x, y]);
 				}
 			}
 		}
@@ -195,7 +195,6 @@ namespace FENLEVIA.Logic {
 			}
 			endAniBlock.Clear();
 
-			int cnt = 0;
             for (int y = 0; y < boardSize.y; y++) {
                 for (int x = 0; x < boardSize.x; x++) {
 					// Clears the save state too, so a release followed by a save writes an empty
@@ -205,10 +204,8 @@ namespace FENLEVIA.Logic {
 					// block that is in both from going back to the pool twice.
 					if (onBoard[x, y] != null) {
                         blockPool.PushBlock(onBoard[x, y], true);
-                        ++cnt;
                     } else if (animationBoard[x, y] != null) {
                         blockPool.PushBlock(animationBoard[x, y], true);
-                        ++cnt;
                     }
                     onBoard[x, y] = null;
                     animationBoard[x, y] = null;
@@ -407,9 +404,9 @@ namespace FENLEVIA.Logic {
 
 			//자리가 있다면 블록이 들어간 라인을 체크하여 라인 전체가 채워져있을 시 지운다.
 			InGameData.Instance.lastLandBlockId = shape.shapeID;
-			bool isForced = CheckBoardFullLines();
+			bool isLineClear = CheckBoardFullLines();
 			//점수 갱신
-			InGameData.Instance.AddScoreBlock(shape.blockTrsList.Count,isForced);
+			InGameData.Instance.AddScoreBlock(shape.blockTrsList.Count,isLineClear);
         }
         private bool CheckBoardFullLines() {
 			specialBlockCount = 0;
@@ -461,7 +458,6 @@ namespace FENLEVIA.Logic {
 		private void ClearFullLines() {
 			boomBlockList.Clear();
 			crossBoomPosList.Clear();
-			List<IntVec2> crossList = new List<IntVec2>();
 			for (int i = 0; i < horizontalLines.Count; ++i) {
 				int y = horizontalLines[i];
 				// boardBlocks.GetLength(1) is the board height and is used here as the width, so
@@ -511,7 +507,6 @@ namespace FENLEVIA.Logic {
 		}
 		public bool DestroyBlock(IntVec2 destroyPos, BoomDir boomDir, bool isFirstBreak, bool isDeleteForce = false) {
 			if (destroyPos.x < 0 || destroyPos.x >= boardSize.x || destroyPos.y < 0 || destroyPos.y >= boardSize.y) return false;
-			BoardBlock destroyTrs = boardBlocks[destroyPos.x, destroyPos.y];
 
 			OnBoardBlock block = onBoard[destroyPos.x, destroyPos.y];
 			if (block == null) return false;
@@ -527,10 +522,10 @@ namespace FENLEVIA.Logic {
 			}
 
 			if (block is IDisruptSpecialBlock) {
-				bool isReturn = ((block as IDisruptSpecialBlock).OnDisruptBlock(isFirstBreak));
+				bool isBroken = ((block as IDisruptSpecialBlock).OnDisruptBlock(isFirstBreak));
 				// false means the block survived, for example a layer lost: it stays in onBoard
 				// and only its saved type changes.
-				if (!isReturn) {
+				if (!isBroken) {
 					saveBlockData[destroyPos.x, destroyPos.y].onBlockType = (block as IDisruptSpecialBlock).savingBlockType;
 					return true;
 				}
@@ -694,26 +689,26 @@ namespace FENLEVIA.Logic {
 		#region Animate Functions
 
 		public void CheckGameOver(Shape[] currShapes, bool isCallBack = true) {
-			int canGenerateCount = 0;
+			int canLandCount = 0;
 			bool isDropped = false;
 			for (int i = 0; i < currShapes.Length; ++i) {
 				int count = 0;
 				isDropped = false;
 				// isDropped was reset to false just above, so this test depends only on whether
 				// the shape fits; each shape adds at most 1.
-				if (IsOverlapedShape(currShapes[i]) && !isDropped) {
+				if (CanPlaceShape(currShapes[i]) && !isDropped) {
 					++count;
 					isDropped = true;
 				}
 				currShapes[i].SetActivate(count != 0);
-				canGenerateCount += count;
+				canLandCount += count;
 
 			}
 			shapeGenerator.UpdateCanLandShapeData();
 			if (!isCallBack) return;
 			// No current shape fits. OnGameOver gets true when the generator also has no landable
 			// shape data, and false otherwise; saving still follows in the false case.
-			if (canGenerateCount == 0) {
+			if (canLandCount == 0) {
 				//아무 쉐입도 놔둘 곳이 없을 때
 				if(!shapeGenerator.IsHaveCanLandShapeData()) {
 					Singleton<InGameController>.Instance.OnGameOver(true);
@@ -725,13 +720,13 @@ namespace FENLEVIA.Logic {
 			
 			Singleton<InGameController>.Instance.SaveInGameData();
 		}
-		public bool IsOverlapedShape(Shape shape) {
+		public bool CanPlaceShape(Shape shape) {
 			OnBoardBlock[,] shapeArr = shape.blockArr;
 			// Count of top-left positions that keep the whole shape box on the board: a 3-wide
 			// shape on an 8-wide board gives 6 (x from 0 to 5).
-			IntVec2 shapeArrSize = new IntVec2(boardSize.x + 1 - shapeArr.GetLength(0), boardSize.y + 1 - shapeArr.GetLength(1));
-			for (int y = 0; y < shapeArrSize.y; y++) {
-				for(int x = 0; x < shapeArrSize.x; ++x) {
+			IntVec2 originRange = new IntVec2(boardSize.x + 1 - shapeArr.GetLength(0), boardSize.y + 1 - shapeArr.GetLength(1));
+			for (int y = 0; y < originRange.y; y++) {
+				for(int x = 0; x < originRange.x; ++x) {
 					if (!BlockOverlaped(shapeArr, new IntVec2(x, y))) {
 						return true;
 					}
@@ -740,12 +735,12 @@ namespace FENLEVIA.Logic {
 			return false;
 		}
 
-		public bool IsOverlapedShape(ArrayLayout shapeArrayLayout, int rotCount) {
+		public bool CanPlaceShape(ArrayLayout shapeArrayLayout, int rotCount) {
 			bool[,] shapeArr = GameUtil.ArrLayoutToBoolArray(shapeArrayLayout);
 			for(int r = 0; r < rotCount; r++) {
-				IntVec2 shapeArrSize = new IntVec2(boardSize.x + 1 - shapeArr.GetLength(0), boardSize.y + 1 - shapeArr.GetLength(1));
-				for (int y = 0; y < shapeArrSize.y; y++) {
-					for (int x = 0; x < shapeArrSize.x; ++x) {
+				IntVec2 originRange = new IntVec2(boardSize.x + 1 - shapeArr.GetLength(0), boardSize.y + 1 - shapeArr.GetLength(1));
+				for (int y = 0; y < originRange.y; y++) {
+					for (int x = 0; x < originRange.x; ++x) {
 						if (!BlockOverlaped(shapeArr, new IntVec2(x, y))) {
 							return true;
 						}
@@ -763,9 +758,9 @@ namespace FENLEVIA.Logic {
 			List<int> canRotIdxs = new List<int>();
 			bool[,] shapeArr = GameUtil.ArrLayoutToBoolArray(shapeData.shapeArr);
 			for (int r = 0; r < shapeData.rotateCnt; r++) {
-				IntVec2 shapeArrSize = new IntVec2(boardSize.x + 1 - shapeArr.GetLength(0), boardSize.y + 1 - shapeArr.GetLength(1));
-				for (int y = 0; y < shapeArrSize.y; y++) {
-					for (int x = 0; x < shapeArrSize.x; ++x) {
+				IntVec2 originRange = new IntVec2(boardSize.x + 1 - shapeArr.GetLength(0), boardSize.y + 1 - shapeArr.GetLength(1));
+				for (int y = 0; y < originRange.y; y++) {
+					for (int x = 0; x < originRange.x; ++x) {
 						if (!BlockOverlaped(shapeArr, new IntVec2(x, y))) {
 							// A rotation is added once for each spot where it fits, so the random
 							// pick below leans toward rotations with more room.

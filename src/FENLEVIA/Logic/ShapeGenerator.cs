@@ -451,7 +451,7 @@ namespace FENLEVIA.Logic
             {
                 // Only unlocked shapes that fit somewhere on the board in some rotation are kept.
                 // Ids listed in ignoreBlockIDs are then dropped.
-                if (gameBoard.IsOverlapedShape(canUseShapes[i].shapeArr, canUseShapes[i].rotateCnt))
+                if (gameBoard.CanPlaceShape(canUseShapes[i].shapeArr, canUseShapes[i].rotateCnt))
                 {
                     bool isIgnoreBlock = false; //새로 새롭게 등장하는 블록 ID 모아둔 배열
                     for (int j = 0; j < gameSetting.ignoreBlockIDs.Length; j++)
