@@ -55,7 +55,7 @@ namespace FENLEVIA.Logic
         private bool isReviewCountUp;
         public float delayCongTextTime { get; set; }
 
-        private int _boomRangeStartTime = 3;
+        private int _boomRangeStartCount = 3;
         private int _boomRangeInterval = 6;
         public RectTransform canvas;
 
@@ -190,7 +190,7 @@ namespace FENLEVIA.Logic
 
             // A round restored in the GameEnd state must not increase the game-end counter again
             // when its game over replays.
-            isReviewCountUp = gameSituation_Cache.saveInGameData.gameEndState == GameEndState.GameEnd ? false : true;
+            isReviewCountUp = gameSituation_Cache.saveInGameData.gameEndState != GameEndState.GameEnd;
 
             // A saved round that stopped mid game-over resumes the game-over flow right away,
             // instead of staying playable.
@@ -220,8 +220,8 @@ namespace FENLEVIA.Logic
                     if(commonSetting.ingameInsterstitialMinInterval == -1)
                         return true;
 
-                    DateTime oustTime = adInfo_cache.outDateTime.val;
-                    AdManager.Instance.ShowInterstitial(oustTime, commonSetting.ingameInsterstitialMinInterval);
+                    DateTime outTime = adInfo_cache.outDateTime.val;
+                    AdManager.Instance.ShowInterstitial(outTime, commonSetting.ingameInsterstitialMinInterval);
                     return true;
                 }
             }
@@ -651,12 +651,12 @@ namespace FENLEVIA.Logic
                 if(InGameData.Instance.gameEndState == GameEndState.None)
                 {
 
-                    DateTime oustTime = GameDataManager2.adInfo_Cache.outDateTime.val;
+                    DateTime outTime = GameDataManager2.adInfo_Cache.outDateTime.val;
                     //고정 인터 간격 -1일 경우 전면 미사용
                     if(commonSetting.ingameInsterstitialMinInterval == -1)
                         return;
 
-                    AdManager.Instance.ShowInterstitial(oustTime, commonSetting.ingameInsterstitialMinInterval);
+                    AdManager.Instance.ShowInterstitial(outTime, commonSetting.ingameInsterstitialMinInterval);
                 }
             }
             
@@ -752,7 +752,7 @@ namespace FENLEVIA.Logic
                 // In the tutorial the bomb always lands on cell (2,3) so the scripted steps can
                 // rely on it. Outside the tutorial a random normal block is used.
                 randPos = new IntVec2(2,3);
-                boardWorldPos = boardWorldPos = gameBoard.GetBoardTrsPosByPos(randPos);
+                boardWorldPos = gameBoard.GetBoardTrsPosByPos(randPos);
                 getBlock = gameBoard.GetBlockByOnBoard(randPos);
             }
             else
@@ -783,11 +783,11 @@ namespace FENLEVIA.Logic
             if(!InGameData.Instance.isTutorial)
                 spawnBoomCount++;
             int spawnCount = InGameController.Instance.spawnBoomCount;
-            if(spawnCount == _boomRangeStartTime)
+            if(spawnCount == _boomRangeStartCount)
             {
                 blockType = OnBlockType.BoomRangeBlock;
             }
-            else if(spawnCount > _boomRangeStartTime && (spawnCount - _boomRangeStartTime) % _boomRangeInterval == 0)
+            else if(spawnCount > _boomRangeStartCount && (spawnCount - _boomRangeStartCount) % _boomRangeInterval == 0)
             {
                 blockType = OnBlockType.BoomRangeBlock;
             }

@@ -40,7 +40,7 @@ namespace FENLEVIA.Logic
         /// Marks bombs lying in cleared lines, then bursts every cleared row and column and pops
         /// the score. After that it detonates queued bombs wave by wave until none remain.
         /// </summary>
-        public override IEnumerator PlayAnimation(OnBoardBlock[,] animationBoard, float blockDealy)
+        public override IEnumerator PlayAnimation(OnBoardBlock[,] animationBoard, float blockDelay)
         {
             //탐색한 블럭 지우기
             //애니매이션 타이밍
@@ -106,13 +106,9 @@ namespace FENLEVIA.Logic
 
             // Neighbouring bomb lines overlap, e.g. rows 3 and 4 give 2,3,4,3,4,5, which becomes
             // 2,3,4,5.
-            boomHorizontalLine =
-                (from a in boomHorizontalLine
-                 select a).Distinct().ToList();
+            boomHorizontalLine = boomHorizontalLine.Distinct().ToList();
 
-            boomVerticalLine =
-                (from a in boomVerticalLine
-                    select a).Distinct().ToList();
+            boomVerticalLine = boomVerticalLine.Distinct().ToList();
 
             // The combo shake is only for two or more lines with no bomb-marked lines. Bomb waves
             // shake the board on their own below.
@@ -125,7 +121,7 @@ namespace FENLEVIA.Logic
             {  
                 int horizonPos = horizonLine[i];
                 bool isBoomHor = false;
-                // Lines marked by a bomb pass blockDealy as the destroy delay. All other lines
+                // Lines marked by a bomb pass blockDelay as the destroy delay. All other lines
                 // pass 0.
                 if (boomHorizontalLine.Contains(horizonLine[i]))
                 {
@@ -134,7 +130,7 @@ namespace FENLEVIA.Logic
                 for (int j = 0; j < board.GetBoardSize().x; j++)
                 {
                     IntVec2 curPos = new IntVec2(j, horizonPos);
-                    board.PlayDestroyAnimation(curPos, DestroyBlockState.Normal, Direction.Right, isBoomHor ? blockDealy : 0f);
+                    board.PlayDestroyAnimation(curPos, DestroyBlockState.Normal, Direction.Right, isBoomHor ? blockDelay : 0f);
 
                     // Cells of the last placed block that fall in a cleared line anchor the score
                     // popup.
@@ -156,7 +152,7 @@ namespace FENLEVIA.Logic
                 for (int j = 0; j < board.GetBoardSize().y; j++)
                 {
                     IntVec2 curPos = new IntVec2(verPos, j);
-                    board.PlayDestroyAnimation(new IntVec2(verPos, j), DestroyBlockState.Normal, Direction.Down, isBoomVer ? blockDealy : 0f);
+                    board.PlayDestroyAnimation(new IntVec2(verPos, j), DestroyBlockState.Normal, Direction.Down, isBoomVer ? blockDelay : 0f);
 
                     if (lastBlockPosList.Contains(curPos))
                     {
@@ -164,7 +160,6 @@ namespace FENLEVIA.Logic
                     }
                 }
             }
-            int showScore = 0;
             UnityEngine.Debug.Log("sourcePosList.COUNT: " + sourcePosList.Count);
 
             // The middle entry anchors the popup, e.g. 5 positions use index 2. ShowAddScore is
@@ -175,11 +170,11 @@ namespace FENLEVIA.Logic
 
             List<SourceBlockData> boomPosCopy = new List<SourceBlockData> ();
             // Each pass snapshots and empties boomPosList before detonating. Anything added to it
-            // during a pass is handled in the next pass, after another blockDealy and shake.
+            // during a pass is handled in the next pass, after another blockDelay and shake.
             while (boomPosList.Count > 0)
             {
                 UnityEngine.Debug.Log("boomPosList COunt: " + boomPosList.Count);
-                yield return new WaitForSeconds(blockDealy);
+                yield return new WaitForSeconds(blockDelay);
                 board.ShakeBoard(0.1f);
 
                 boomPosCopy.Clear();
@@ -240,7 +235,7 @@ namespace FENLEVIA.Logic
             }
             // The final wait covers the last wave, then any SpecialDelay. SpecialDelay is reset so
             // it applies only once.
-            yield return new WaitForSeconds(blockDealy);
+            yield return new WaitForSeconds(blockDelay);
             yield return new WaitForSeconds(InGameData.Instance.SpecialDelay);
             InGameData.Instance.SpecialDelay = 0f;
         }
