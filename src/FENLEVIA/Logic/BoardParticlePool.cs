@@ -42,18 +42,17 @@ namespace FENLEVIA.Logic
         public void FireParticle(BoardParticleType particleType, Vector2 spawnPos, int shapeID = -1)
         {
             ParticleSystem newParticle = particlePoolDic[particleType].Pop(true);
-            ParticleSystem.MainModule main = newParticle.main;
             newParticle.transform.position = spawnPos;
 
             newParticle.Play();
 
-            ParticleInfo temp = new ParticleInfo();
-            temp.ps = newParticle;
-            temp.psType = particleType;
+            ParticleInfo info = new ParticleInfo();
+            info.ps = newParticle;
+            info.psType = particleType;
 
             // CollectParticle always dequeues the oldest entry. Returns therefore match fire order
             // only when every fired type has the same lifetime.
-            endParticleQueue.Enqueue(temp);
+            endParticleQueue.Enqueue(info);
 
             // startLifetime.constantMax is the longest start lifetime, so no particle is still
             // alive when the system is pushed back.

@@ -77,13 +77,12 @@ namespace FENLEVIA.Logic
             {
                 return null;
             }
-            OnBoardBlock __block = null;
-            __block = blockPoolDic[bt].Pop();
+            OnBoardBlock block = blockPoolDic[bt].Pop();
             // The type is stamped on the block so PushBlock can later find the right pool from the
             // block alone.
-            __block.blockType = bt;
-            blockList.Add(__block);
-            return __block;
+            block.blockType = bt;
+            blockList.Add(block);
+            return block;
         }
 
         /// <summary>

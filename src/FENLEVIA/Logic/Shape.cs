@@ -50,7 +50,7 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
     //드래그중인 Shape 포지션 조정 및 보는 스크립트
     public Action<Shape> OnCheckingBoard = (_) => { };
 
-    private Vector3 orignalSize; //기본 크기 m0.6 l0.5 fe0.4
+    private Vector3 originalScale; //기본 크기 m0.6 l0.5 fe0.4
 
     public Vector2 originalLocalPos { get; private set; } //처음위치
     public bool isFingerDown { get; private set; } //손가락 닿음
@@ -110,18 +110,18 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
         // gives 0.5, anything else gives 0.6.
         if (shapeArr.width >= 5 || shapeArr.height >= 5)
         {
-            orignalSize = new Vector3(0.4f, 0.4f, 0.4f);
+            originalScale = new Vector3(0.4f, 0.4f, 0.4f);
         }
         else if (shapeArr.width >= 4 || shapeArr.height >= 4)
         {
-            orignalSize = new Vector3(0.5f, 0.5f, 0.5f);
+            originalScale = new Vector3(0.5f, 0.5f, 0.5f);
         }
         else
         {
-            orignalSize = new Vector3(0.6f, 0.6f, 0.6f);
+            originalScale = new Vector3(0.6f, 0.6f, 0.6f);
             
         }
-        _graphic.localScale = orignalSize; //Shape 사이즈 조정
+        _graphic.localScale = originalScale; //Shape 사이즈 조정
         
 
         if (blockPoolList != null && blockPoolList.Length > 0)
@@ -148,17 +148,17 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
 
     private void AcceptShape(OnBoardBlock[] blockPoolList, Sprite shapeSprite)
     {
-        IntVec2 shapeArrInt = new IntVec2(shapeArrLayout.width, shapeArrLayout.height);
+        IntVec2 shapeSize = new IntVec2(shapeArrLayout.width, shapeArrLayout.height);
         // The layout starts at the top-left cell; each cell steps by block size plus margin, right
         // along a row and down between rows.
-        Vector2 defaultLeftTopPos =  new Vector2(GameUtil.GetDivideStartPos(blockSize, shapeMargin, shapeArrInt.x), GameUtil.GetDivideStartPos(blockSize, shapeMargin, shapeArrInt.y, false));
+        Vector2 defaultLeftTopPos =  new Vector2(GameUtil.GetDivideStartPos(blockSize, shapeMargin, shapeSize.x), GameUtil.GetDivideStartPos(blockSize, shapeMargin, shapeSize.y, false));
         Vector2 spawnPos = defaultLeftTopPos;
-        float blockMargin = blockSize + shapeMargin;
+        float blockStep = blockSize + shapeMargin;
 
-        blockArr = new OnBoardBlock[shapeArrInt.x , shapeArrInt.y];
+        blockArr = new OnBoardBlock[shapeSize.x , shapeSize.y];
         // Lifts the shape above the finger by the fixed margin plus 55% of its height. Example:
-        // blockMargin 100 and 3 rows give fingerMargin*100 + 165.
-        fingerShowHeight = (fingerMargin * 100f) + (blockMargin * (shapeArrInt.y * 0.55f));
+        // blockStep 100 and 3 rows give fingerMargin*100 + 165.
+        fingerShowHeight = (fingerMargin * 100f) + (blockStep * (shapeSize.y * 0.55f));
 
         for (int y = 0; y < shapeArrLayout.rows.Length; y++)
         {
@@ -180,9 +180,9 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
                     blockTrsList.Add(block.transform);
                     blockTypeList.Add(block.blockType);
                 }
-                spawnPos.x += blockMargin;
+                spawnPos.x += blockStep;
             }
-            spawnPos.y -= blockMargin;
+            spawnPos.y -= blockStep;
         }
     }
 
@@ -349,7 +349,7 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
         views.DOKill();
         views.localScale = new Vector3(initSclae,initSclae,initSclae);
         this.transform.DOLocalMove(this.originalLocalPos, 0.2f);
-        _graphic.localScale = orignalSize;
+        _graphic.localScale = originalScale;
         isFingerDown = false;
         isDragging = false;
         
@@ -369,11 +369,11 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
     //마우스 좌표 가져오기
     private Vector2 GetCurrMousePoint(Vector2 overPos = default(Vector2))
     {
-        Vector2 screenPoint = cam.ScreenToViewportPoint(Input.mousePosition); //기준 0.5, 0.5 기준, 0~1
+        Vector2 viewportPoint = cam.ScreenToViewportPoint(Input.mousePosition); //기준 0.5, 0.5 기준, 0~1
         Vector2 tmpCanvasSize = new Vector2(canvasSize.x * canvasScale.x, canvasSize.y * canvasScale.y); //1080,1920
         // Viewport values go from 0 to 1, so this gives a position in scaled canvas units measured
         // from the bottom-left.
-        Vector2 canvasPos = new Vector2(screenPoint.x * tmpCanvasSize.x, screenPoint.y * tmpCanvasSize.y); //540, 960 * (-0.5 ~ 0.5)
+        Vector2 canvasPos = new Vector2(viewportPoint.x * tmpCanvasSize.x, viewportPoint.y * tmpCanvasSize.y); //540, 960 * (-0.5 ~ 0.5)
         
         // The offset is scaled the same way as the canvas, so the finger lift stays the same size
         // on screen.
@@ -411,11 +411,11 @@ public class Shape : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
         // blockArr is rotated, but shapeArrLayout is not; only the visual rotation and finger
         // height follow the new size.
         blockArr = GameUtil.RotateToRightArray<OnBoardBlock>(blockArr);
-        var shapeArrInt = new IntVec2(blockArr.GetLength(0), blockArr.GetLength(1));
+        var shapeSize = new IntVec2(blockArr.GetLength(0), blockArr.GetLength(1));
 
-        var blockMargin = blockSize + shapeMargin;
+        var blockStep = blockSize + shapeMargin;
         // The finger height is worked out again because rotation swaps width and height.
-        fingerShowHeight = (fingerMargin * 100f) + (blockMargin * (shapeArrInt.y * 0.55f));
+        fingerShowHeight = (fingerMargin * 100f) + (blockStep * (shapeSize.y * 0.55f));
 
         if (isShow == true)
         {

@@ -98,7 +98,6 @@ namespace FENLEVIA.Logic
 
             // With a scale match of 1 the row spans the real rect width. Above 520 it is narrowed
             // by 150/874 of itself; for example, 874 becomes 724. Otherwise 520 is used.
-            float fWidth = 0;
             float viewWidth = 520;
             if (GameUtil.GetScaleMatch() == 1f)
             {
@@ -291,7 +290,7 @@ namespace FENLEVIA.Logic
         /// </summary>
         private void AddBlock(Vector2 spawnPos, bool isCheckBoard = false, int shapeID = 999, int rotIdx = -1, bool isTuto = false, OnBlockType specialBlockType = OnBlockType.None)
         {
-            OnBoardBlock[] legthWithBlocks;
+            OnBoardBlock[] blocks;
             ShapeData newData;
 
             // 보드를 확인하여 생성하는 경우
@@ -300,22 +299,22 @@ namespace FENLEVIA.Logic
                 // When nothing can land there is no landable shape to give, so a random one comes.
                 newData = GetShapeDataFromBoard(shapeID) ?? GetRandomShapeData();
                 rotIdx = gameBoard.GetCanRotIdx(newData);
-                legthWithBlocks = GetBlocksByShape(newData.shapeArr);
+                blocks = GetBlocksByShape(newData.shapeArr);
             }
             // 신규 블록 생성
             else if (shapeID == 999)
             {
                 newData = GetRandomShapeData();
-                legthWithBlocks = GetBlocksByShape(newData.shapeArr, null, false, specialBlockType);
+                blocks = GetBlocksByShape(newData.shapeArr, null, false, specialBlockType);
             }
             // 단순 데이터를 확인하여 생성하는 경우
             else
             {
                 newData = totalShapes[shapeID];
-                legthWithBlocks = GetBlocksByShape(totalShapes[shapeID].shapeArr);
+                blocks = GetBlocksByShape(totalShapes[shapeID].shapeArr);
             }
 
-            InitShapePrefab(spawnPos, RotationShapeArr(newData.shapeArr , newData.rotateCnt, rotIdx), newData.shapeId, legthWithBlocks, isTuto);
+            InitShapePrefab(spawnPos, RotationShapeArr(newData.shapeArr , newData.rotateCnt, rotIdx), newData.shapeId, blocks, isTuto);
         }
 
 
@@ -325,8 +324,8 @@ namespace FENLEVIA.Logic
         private void AddBlock(Vector2 spawnPos, SaveShapeData saveData)
         {
             // Saved shapes keep their stored rotation and block types, so no rotation is applied.
-            OnBoardBlock[] legthWithBlocks = GetBlocksByShape(GameUtil.BoolArrayToArrLayout(saveData.blockArr), saveData.onBlockTypes.ToArray());
-            InitShapePrefab(spawnPos, GameUtil.BoolArrayToArrLayout(saveData.blockArr), saveData.shapeID, legthWithBlocks, false);
+            OnBoardBlock[] blocks = GetBlocksByShape(GameUtil.BoolArrayToArrLayout(saveData.blockArr), saveData.onBlockTypes.ToArray());
+            InitShapePrefab(spawnPos, GameUtil.BoolArrayToArrLayout(saveData.blockArr), saveData.shapeID, blocks, false);
         }
 
         private void InitShapePrefab(Vector2 spawnPos, ArrayLayout shapeArr, int shapeID, OnBoardBlock[] blocks, bool isTuto)
@@ -405,7 +404,7 @@ namespace FENLEVIA.Logic
         /// <summary>
         /// All View - 클리어 줄 개수에 따라 출현가능한 모든 모양 리스트 생성
         /// </summary>
-        private void SetCanUseShapeList(int newLine)
+        private void SetCanUseShapeList(int breakLineCount)
         {
             canUseShapes.Clear();
             canUseShapesFrequency = 0;
@@ -413,7 +412,7 @@ namespace FENLEVIA.Logic
             for (int i = 0; i < totalShapes.Length; i++)
             {
                 // A shape is unlocked once the cleared-line count reaches its requireLine.
-                if (newLine >= totalShapes[i].requireLine)
+                if (breakLineCount >= totalShapes[i].requireLine)
                 {
                     canUseShapesFrequency += totalShapes[i].frequency;
                     canUseShapes.Add(totalShapes[i]);
@@ -537,24 +536,24 @@ namespace FENLEVIA.Logic
                 // 보드에 현재 보여지는 모양과 같다면 해당 모양으로 반환
                 if (shapeList.Count > 0)
                 {
-                    ShapeData prevShapeData = totalShapes[shapeList[0].shapeID];
+                    ShapeData shownShapeData = totalShapes[shapeList[0].shapeID];
 
                     for (int i = 0; i < canLandShapeList.Count; i++)
                     {
-                        if (prevShapeData.shapeId == canLandShapeList[i].shapeId)
+                        if (shownShapeData.shapeId == canLandShapeList[i].shapeId)
                         {
-                            return prevShapeData;
+                            return shownShapeData;
                         }
                     }
                 }
 
                 // 보드에 놓았던 이전 블록의 모양을 놓을 수 있는지 확인(한번 놓은 블록을 다시 놓을 수 있도록) 후 해당 모형으로 반환
-                ShapeData curShapeData = totalShapes[prevShapeID];
+                ShapeData prevShapeData = totalShapes[prevShapeID];
                 for (int i = 0; i < canLandShapeList.Count; i++)
                 {
-                    if (curShapeData.shapeId == canLandShapeList[i].shapeId)
+                    if (prevShapeData.shapeId == canLandShapeList[i].shapeId)
                     {
-                        return curShapeData;
+                        return prevShapeData;
                     }
                 }
 
@@ -578,11 +577,11 @@ namespace FENLEVIA.Logic
             // 배열 갯수 책출
             for (int i = 0; i < shapeArr.rows.Length; i++)
             {
-                bool[] col = shapeArr.rows[i].row;
+                bool[] row = shapeArr.rows[i].row;
 
-                for (int j = 0; j < col.Length; j++)
+                for (int j = 0; j < row.Length; j++)
                 {
-                    if (col[j])
+                    if (row[j])
                     {
                         blockLen++;
                     }
@@ -603,15 +602,15 @@ namespace FENLEVIA.Logic
 
 
             // 기본 셋팅일 경우
-            int maxBlock = 99;
+            int specialBlockIdx = 99;
             if (blockData == null)
             {
-                // The special block goes to cell index maxBlock, drawn from the shape's cells.
-                maxBlock = Random.Range(0, blockLen);
+                // The special block goes to cell specialBlockIdx, drawn from the shape's cells.
+                specialBlockIdx = Random.Range(0, blockLen);
 
                 for (int i = 0; i < blockLen; i++)
                 {
-                    if (specialBlockType != OnBlockType.None && maxBlock == i)
+                    if (specialBlockType != OnBlockType.None && specialBlockIdx == i)
                     {
                         onBlocks[i] = blockPool.GetBlock(specialBlockType);
                     }
