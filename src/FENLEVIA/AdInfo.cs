@@ -23,14 +23,14 @@ namespace FENLEVIA
         /// The cast throws InvalidCastException for any other ISaveData. A new field needs a
         /// default above and a line here.
         /// </summary>
-        public void DefaultCheck(ISaveData me)
+        public void DefaultCheck(ISaveData defaultData)
         {
-            AdInfo myInfo = (AdInfo)me;
-            SaveHelper.CheckNullData(ref outDateTime, myInfo.outDateTime);
-            SaveHelper.CheckNullData(ref isFocusOuted, myInfo.isFocusOuted);
-            SaveHelper.CheckNullData(ref gameEndCount, myInfo.gameEndCount);
-            SaveHelper.CheckNullData(ref coinAdPopupTime, myInfo.coinAdPopupTime);
-            SaveHelper.CheckNullData(ref resetMpCoinTime, myInfo.resetMpCoinTime);
+            AdInfo defaultInfo = (AdInfo)defaultData;
+            SaveHelper.CheckNullData(ref outDateTime, defaultInfo.outDateTime);
+            SaveHelper.CheckNullData(ref isFocusOuted, defaultInfo.isFocusOuted);
+            SaveHelper.CheckNullData(ref gameEndCount, defaultInfo.gameEndCount);
+            SaveHelper.CheckNullData(ref coinAdPopupTime, defaultInfo.coinAdPopupTime);
+            SaveHelper.CheckNullData(ref resetMpCoinTime, defaultInfo.resetMpCoinTime);
         }
     }
 }

@@ -35,9 +35,7 @@ namespace FENLEVIA
                     // The cache is saved before the coin display starts its 0.5 second count-up.
                     Singleton<GameDataManager2>.Instance.SaveCache(DataType.UserInfo);
 
-                    var coin1 = Singleton<GameSceneManager>.Instance.
-                        GetCurrSceneCoinArea();
-                    coin1.ChangeGoodsValue(newCoin, GoodsChangeType.CountUp, 0.5f);
+                    Singleton<GameSceneManager>.Instance.GetCurrSceneCoinArea().ChangeGoodsValue(newCoin, GoodsChangeType.CountUp, 0.5f);
 
                     if (OnRewardCoin != null)
                     {                        
@@ -58,8 +56,7 @@ namespace FENLEVIA
                     GameDataManager2.userInfo_Cache.coin.val = newCoin2;
                     Singleton<GameDataManager2>.Instance.SaveCache(DataType.UserInfo);
 
-                    var coin2 = Singleton<GameSceneManager>.Instance.GetCurrSceneCoinArea();
-                    coin2.ChangeGoodsValue(newCoin2, GoodsChangeType.CountUp, 0.5f);                 
+                    Singleton<GameSceneManager>.Instance.GetCurrSceneCoinArea().ChangeGoodsValue(newCoin2, GoodsChangeType.CountUp, 0.5f);
 
                     break;
                 // Any other placement is ignored.

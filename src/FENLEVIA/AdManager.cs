@@ -164,8 +164,8 @@ namespace FENLEVIA
             }
             
             Debug.Log("TIME DIFF :" + (DateTime.Now - oldTime).TotalSeconds);
-            int diffTime = intervalMin * 60;
-            if ((DateTime.Now - oldTime).TotalSeconds >= diffTime)
+            int intervalSec = intervalMin * 60;
+            if ((DateTime.Now - oldTime).TotalSeconds >= intervalSec)
                 ShowInterstitial(InterPlacement.DefaultInter);
         }
 

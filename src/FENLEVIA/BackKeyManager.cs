@@ -38,11 +38,11 @@ namespace FENLEVIA
             if (Singleton<CrossPromotionManager_new>.Instance.downDoneIntersitialModel != null && 
                 Singleton<GameSceneManager>.Instance.currSceneType == SceneType.TitleScene)
             {
-                CrossIntersitial crossContainer = Singleton<CrossPromotionManager_new>.Instance.crossIntersitial;
-                if (crossContainer != null && crossContainer.enabled)
+                CrossIntersitial crossInterstitial = Singleton<CrossPromotionManager_new>.Instance.crossIntersitial;
+                if (crossInterstitial != null && crossInterstitial.enabled)
                 {
                     // Closing the cross interstitial uses up the press.
-                    DestroyImmediate(crossContainer.gameObject);
+                    DestroyImmediate(crossInterstitial.gameObject);
                     return;
                 }
             }

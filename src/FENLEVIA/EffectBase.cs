@@ -22,7 +22,7 @@ namespace FENLEVIA
         {
             transform.position = spawnPos;
             transform.rotation = rotation;
-            completeCo = RestartCo(completeCo, WaitForComplete(new EffectInfo { ps = this, psType = effectType }, OnComplete));
+            completeCo = RestartCo(completeCo, WaitForComplete(new EffectInfo { effect = this, effectType = effectType }, OnComplete));
         }
 
         public abstract float GetEffectingTime();

@@ -6,7 +6,7 @@ namespace FENLEVIA
     /// </summary>
     public class EffectInfo
     {
-        public EffectBase ps;
-        public EffectType psType;
+        public EffectBase effect;
+        public EffectType effectType;
     }
 }

@@ -39,34 +39,34 @@ namespace FENLEVIA
             _endParticleQueue = new Queue<EffectInfo>();
         }
 
-        public void FireEffect(EffectType particleType, Vector2 spawnPos, Quaternion rotation = new Quaternion())
+        public void FireEffect(EffectType effectType, Vector2 spawnPos, Quaternion rotation = new Quaternion())
         {
             // Types with no configured prefab are ignored silently.
-            if (!_effectPoolDic.ContainsKey(particleType)) return;
+            if (!_effectPoolDic.ContainsKey(effectType)) return;
 
-            EffectBase ob = _effectPoolDic[particleType].Pop(true);
-            ob.PlayEffect(spawnPos, rotation, CollectEffect, particleType);
+            EffectBase effect = _effectPoolDic[effectType].Pop(true);
+            effect.PlayEffect(spawnPos, rotation, CollectEffect, effectType);
         }
 
         public void FireOnBoardBlock(Vector2 spawnPos, int shapeId)
         {
             // Unlike FireEffect, this indexes the pool directly, so Normal_Effect must be
             // configured and its prefab must be a ParticleEffect.
-            var ob = _effectPoolDic[EffectType.Normal_Effect].Pop(true);
-            (ob as ParticleEffect).UIParticles.material = _normalEffectMats[shapeId];
+            var effect = _effectPoolDic[EffectType.Normal_Effect].Pop(true);
+            (effect as ParticleEffect).UIParticles.material = _normalEffectMats[shapeId];
             // shapeId must be a valid index into _normalEffectMats.
-            ob.PlayEffect(spawnPos, Quaternion.identity, CollectEffect, EffectType.Normal_Effect);
+            effect.PlayEffect(spawnPos, Quaternion.identity, CollectEffect, EffectType.Normal_Effect);
         }
 
         public void FireScoreEffect(Vector2 spawnPos, int score)
         {
             // The Score_Effect prefab must be a ScoreEffect. Score and colour are set before
             // PlayEffect so the first frame shows them.
-            var ob = _effectPoolDic[EffectType.Score_Effect].Pop(true);
-            var scobt = (ob as ScoreEffect);
-            scobt.ShowScore = score;
-            scobt.BgColor = SkinManager.Instance.GetScoreBGSkin(InGameData.Instance.lastLandBlockId);
-            ob.PlayEffect(spawnPos, Quaternion.identity, CollectEffect, EffectType.Score_Effect);
+            var effect = _effectPoolDic[EffectType.Score_Effect].Pop(true);
+            var scoreEffect = effect as ScoreEffect;
+            scoreEffect.ShowScore = score;
+            scoreEffect.BgColor = SkinManager.Instance.GetScoreBGSkin(InGameData.Instance.lastLandBlockId);
+            effect.PlayEffect(spawnPos, Quaternion.identity, CollectEffect, EffectType.Score_Effect);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace FENLEVIA
         /// </summary>
         private void CollectEffect(EffectInfo info)
         {
-            _effectPoolDic[info.psType].Push(info.ps, false, true);
+            _effectPoolDic[info.effectType].Push(info.effect, false, true);
         }
     }
 }

@@ -6,6 +6,6 @@ namespace FENLEVIA
     /// </summary>
     public interface ISaveData
     {
-        void DefaultCheck(ISaveData me);
+        void DefaultCheck(ISaveData defaultData);
     }
 }

@@ -44,7 +44,7 @@ namespace FENLEVIA
 
             // Hidden until the pacing time set in OnPressedBanner has passed; a time equal to now
             // still counts as waiting.
-            if (_adInfo.resetMpCoinTime.val - DateTime.Now >= new TimeSpan(0, 0, 0, 0))
+            if (_adInfo.resetMpCoinTime.val - DateTime.Now >= TimeSpan.Zero)
             {
                 return false;
             }

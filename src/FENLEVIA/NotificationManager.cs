@@ -75,9 +75,9 @@ namespace FENLEVIA
 			int[] localPushDayIntervals = commonSetting.localPushDayIntervals;
 			for (int i = 0; i < localPushDayIntervals.Length; i++)
 			{
-				long s = localPushDayIntervals[i] * 60L*60L*24L;
+				long fireAfterSec = localPushDayIntervals[i] * 60L*60L*24L;
 				
-				CrossPlatformNotification notification = CreateNotification(s, eNotificationRepeatInterval.NONE);
+				CrossPlatformNotification notification = CreateNotification(fireAfterSec, eNotificationRepeatInterval.NONE);
 				
 				NPBinding.NotificationService.ScheduleLocalNotification(notification);
 			}

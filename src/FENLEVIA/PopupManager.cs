@@ -41,7 +41,7 @@ namespace FENLEVIA
         private Stack<Dimming> dimmingStack;
         private Coroutine loadContentRoutine;
         private CommonSetting commonSetting;
-        private ShapeGenerator shapeGene;
+        private ShapeGenerator shapeGenerator;
         #endregion
         #region Init
 
@@ -66,7 +66,7 @@ namespace FENLEVIA
 
             isTransition = false;
             // InGameController must be initialised before this manager.
-            shapeGene = InGameController.Instance.shapeGenerator;
+            shapeGenerator = InGameController.Instance.shapeGenerator;
         }
         #endregion
 
@@ -101,7 +101,7 @@ namespace FENLEVIA
                 if (isTransition)
                     return;
             }
-            shapeGene.AllCancelShpaes();
+            shapeGenerator.AllCancelShpaes();
             StartCoroutine(ShowPopupRoutine(showingPopup));
         }
 

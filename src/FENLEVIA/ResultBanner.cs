@@ -68,12 +68,12 @@ namespace FENLEVIA
                 _currTypeIdx = 0;
             }
 
-            var data = _currShowBannerTypes[_currTypeIdx];
-            Debug.Log("CUR TYPE IDX: " + _currTypeIdx + ", CURTYPE: " + data);
+            var bannerType = _currShowBannerTypes[_currTypeIdx];
+            Debug.Log("CUR TYPE IDX: " + _currTypeIdx + ", CURTYPE: " + bannerType);
             // The list is cut down to the single chosen type; ShowResultBannerArea and HideAll
             // only work on that one.
             _currShowBannerTypes.Clear();
-            _currShowBannerTypes.Add(data);
+            _currShowBannerTypes.Add(bannerType);
             
             _currTypeIdx++;
 

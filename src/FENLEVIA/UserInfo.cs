@@ -53,22 +53,22 @@ namespace FENLEVIA
         /// The cast throws InvalidCastException if anything other than a UserInfo is passed. Every
         /// field is paired with the same field of the default record.
         /// </summary>
-        public void DefaultCheck(ISaveData me)
+        public void DefaultCheck(ISaveData defaultData)
         {
-            UserInfo myInfo = (UserInfo)me;
-            SaveHelper.CheckNullData(ref coin, myInfo.coin);
-            SaveHelper.CheckNullData(ref star, myInfo.star);
-            SaveHelper.CheckNullData(ref highScore, myInfo.highScore);
-            SaveHelper.CheckNullData(ref unblockIdList, myInfo.unblockIdList);
-            SaveHelper.CheckNullData(ref userSoundInfo, myInfo.userSoundInfo);
-            SaveHelper.CheckNullData(ref isItemUseFirst, myInfo.isItemUseFirst);
-            SaveHelper.CheckNullData(ref isFirstTutorial, myInfo.isFirstTutorial);
-            SaveHelper.CheckNullData(ref isRemoveAd, myInfo.isRemoveAd);
-            SaveHelper.CheckNullData(ref isFirstUseItem, myInfo.isFirstUseItem);
-            SaveHelper.CheckNullData(ref lastDailyPopupDayOfYear, myInfo.lastDailyPopupDayOfYear);
-            SaveHelper.CheckNullData(ref dailyRewardProgress, myInfo.dailyRewardProgress);
-            SaveHelper.CheckNullData(ref uiSkinType, myInfo.uiSkinType);
-            SaveHelper.CheckNullData(ref isPlayServiceFailed, myInfo.isPlayServiceFailed);
+            UserInfo defaultInfo = (UserInfo)defaultData;
+            SaveHelper.CheckNullData(ref coin, defaultInfo.coin);
+            SaveHelper.CheckNullData(ref star, defaultInfo.star);
+            SaveHelper.CheckNullData(ref highScore, defaultInfo.highScore);
+            SaveHelper.CheckNullData(ref unblockIdList, defaultInfo.unblockIdList);
+            SaveHelper.CheckNullData(ref userSoundInfo, defaultInfo.userSoundInfo);
+            SaveHelper.CheckNullData(ref isItemUseFirst, defaultInfo.isItemUseFirst);
+            SaveHelper.CheckNullData(ref isFirstTutorial, defaultInfo.isFirstTutorial);
+            SaveHelper.CheckNullData(ref isRemoveAd, defaultInfo.isRemoveAd);
+            SaveHelper.CheckNullData(ref isFirstUseItem, defaultInfo.isFirstUseItem);
+            SaveHelper.CheckNullData(ref lastDailyPopupDayOfYear, defaultInfo.lastDailyPopupDayOfYear);
+            SaveHelper.CheckNullData(ref dailyRewardProgress, defaultInfo.dailyRewardProgress);
+            SaveHelper.CheckNullData(ref uiSkinType, defaultInfo.uiSkinType);
+            SaveHelper.CheckNullData(ref isPlayServiceFailed, defaultInfo.isPlayServiceFailed);
         }
     }
 }

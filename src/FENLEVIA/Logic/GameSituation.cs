@@ -36,16 +36,16 @@ namespace FENLEVIA
             spawnBoomCount = new SaveType<int>(0);
         }
 
-        public void DefaultCheck(ISaveData me)
+        public void DefaultCheck(ISaveData defaultData)
         {
-            GameSituation mySituation = (GameSituation)me;
-            SaveHelper.CheckNullData(ref boardData, mySituation.boardData);
-            SaveHelper.CheckNullData(ref shapeDataList, mySituation.shapeDataList);
-            SaveHelper.CheckNullData(ref saveInGameData, mySituation.saveInGameData);
-            SaveHelper.CheckNullData(ref ignoreBlockIdList, mySituation.ignoreBlockIdList);
-            SaveHelper.CheckNullData(ref nextLineDic, mySituation.nextLineDic);
-            SaveHelper.CheckNullData(ref totalLinesForStar, mySituation.totalLinesForStar);
-            SaveHelper.CheckNullData(ref spawnBoomCount, mySituation.spawnBoomCount);
+            GameSituation defaultSituation = (GameSituation)defaultData;
+            SaveHelper.CheckNullData(ref boardData, defaultSituation.boardData);
+            SaveHelper.CheckNullData(ref shapeDataList, defaultSituation.shapeDataList);
+            SaveHelper.CheckNullData(ref saveInGameData, defaultSituation.saveInGameData);
+            SaveHelper.CheckNullData(ref ignoreBlockIdList, defaultSituation.ignoreBlockIdList);
+            SaveHelper.CheckNullData(ref nextLineDic, defaultSituation.nextLineDic);
+            SaveHelper.CheckNullData(ref totalLinesForStar, defaultSituation.totalLinesForStar);
+            SaveHelper.CheckNullData(ref spawnBoomCount, defaultSituation.spawnBoomCount);
         }
     }
 }
