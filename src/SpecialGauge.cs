@@ -84,8 +84,7 @@ public class SpecialGauge : MonoBehaviour
 
             // Any overflow above max is dropped: the count always resets to 0.
             InGameData.Instance.SpecialDelay = 1.5f;
-            int leftGauge = gaugeValue - _gaugeMax;
-            leftGauge = 0;
+            int leftGauge = 0;
             InGameData.Instance.specialGaugeCount = leftGauge;
 
             transform.DOKill();

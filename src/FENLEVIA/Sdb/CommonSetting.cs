@@ -111,9 +111,9 @@ namespace FENLEVIA.Sdb
 		// 새로 삽입된 항목
 		public int gaugeMax;
 
-		public void ResetspecialBlockCycle(Dictionary<OnBlockType, int> startBreakLine)
+		public void ResetspecialBlockCycle(Dictionary<OnBlockType, int> nextClearedLines)
 		{
-			if (startBreakLine.Count == 0)
+			if (nextClearedLines.Count == 0)
 			{
 				foreach (var pair in specialBlockCycleDic)
 				{
@@ -124,7 +124,7 @@ namespace FENLEVIA.Sdb
 			{
 				foreach (var pair in specialBlockCycleDic)
 				{
-					pair.Value.nextClearedLine = startBreakLine[pair.Key];
+					pair.Value.nextClearedLine = nextClearedLines[pair.Key];
 				}
 			}
 		}

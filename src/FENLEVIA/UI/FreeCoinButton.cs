@@ -15,15 +15,15 @@ namespace FENLEVIA.UI
     {
         [SerializeField] private CanvasGroup buttonGroup;
 
-        private bool isNetworkFine;
+        private bool isRewardVideoAvailable;
         private bool freeEnable;
 
         public override void PreInit()
         {
             base.PreInit();
 
-            // With no listener at PreInit nothing is subscribed, so isNetworkFine stays false and
-            // the button stays disabled.
+            // With no listener at PreInit nothing is subscribed, so isRewardVideoAvailable stays
+            // false and the button stays disabled.
             if(Singleton<AdManager>.Instance.adListener != null)
             {
                 Singleton<AdManager>.Instance.adListener.OnChangedRewardAvailablity += OnChangeRewardVideoAvailablity;
@@ -55,7 +55,7 @@ namespace FENLEVIA.UI
 
         public void OnChangeRewardVideoAvailablity(bool available)
         {
-            isNetworkFine = available;
+            isRewardVideoAvailable = available;
             SetFreeCoinActive();
         }
 
@@ -68,7 +68,7 @@ namespace FENLEVIA.UI
 
         public void SetFreeCoinActive()
         {
-            if (isNetworkFine && !Singleton<AdManager>.Instance.IsCapped(RewardPlacement.CoinReward))
+            if (isRewardVideoAvailable && !Singleton<AdManager>.Instance.IsCapped(RewardPlacement.CoinReward))
             {
                 freeEnable = true;
             }

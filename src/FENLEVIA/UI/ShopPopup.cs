@@ -59,7 +59,7 @@ namespace FENLEVIA.UI
             isLoadAllProduct = false;
 
             //In Ios platform, restore button visible
-            isRestoreButtonVisible = Application.platform == RuntimePlatform.IPhonePlayer ? true : false;
+            isRestoreButtonVisible = Application.platform == RuntimePlatform.IPhonePlayer;
             // Read once here, so a remove-ads cell is only created if ads were not already removed
             // when the popup was first built.
             var isRemoveAd = GameDataManager2.userInfo_Cache.isRemoveAd.val;
@@ -175,13 +175,13 @@ namespace FENLEVIA.UI
         /// </summary>
         private void LoadProducts()
         {
-            var prices12 = Singleton<BillingManager2>.Instance.GetPriceByKeyword(ProductType.NonConsumable, "remove_ad");
+            var removeAdPrices = Singleton<BillingManager2>.Instance.GetPriceByKeyword(ProductType.NonConsumable, "remove_ad");
             var prices =
                 Singleton<BillingManager2>.Instance.GetPriceByKeyword(ProductType.Consumable, "coin");
 
             // Both lookups must succeed; if either is null no price is set and the next Init tries
             // again.
-            if (prices12 == null || prices == null)
+            if (removeAdPrices == null || prices == null)
             {
                 isLoadAllProduct = false;
                 return;
@@ -190,7 +190,7 @@ namespace FENLEVIA.UI
             isLoadAllProduct = true;
             if (removeAdCell != null)
             {
-                removeAdCell.SetPrice(prices12[0]);
+                removeAdCell.SetPrice(removeAdPrices[0]);
             }
 
             for (int i = 0; i < coinProducts.Length; i++)

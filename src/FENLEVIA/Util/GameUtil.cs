@@ -118,12 +118,12 @@ namespace FENLEVIA.Util
         /// <summary>
         /// 트윈 관련 함수를 종료시키는 함수
         /// </summary>
-        /// <param name="dotween"></param>
-        public static void DoTweenStop(Component dotween)
+        /// <param name="target"></param>
+        public static void DoTweenStop(Component target)
         {
             // Completes first so targets jump to their end values before the tweens are killed.
-            dotween.DOComplete();
-            dotween.DOKill(true);
+            target.DOComplete();
+            target.DOKill(true);
         }
 
         /// <summary>
@@ -131,19 +131,19 @@ namespace FENLEVIA.Util
         /// </summary>
         public static ArrayLayout BoolArrayToArrLayout(bool[,] boolArr)
         {
-            var sbxArr = new IntVec2(boolArr.GetLength(0), boolArr.GetLength(1));
+            var size = new IntVec2(boolArr.GetLength(0), boolArr.GetLength(1));
             ArrayLayout arrLayout = new ArrayLayout();
-            arrLayout.rows = new ArrayLayout.rowData[sbxArr.y];
+            arrLayout.rows = new ArrayLayout.rowData[size.y];
 
-            for (int i = 0; i < sbxArr.y; ++i)
+            for (int i = 0; i < size.y; ++i)
             {
-                arrLayout.rows[i].row = new bool[sbxArr.x];
-                for (int j = 0; j < sbxArr.x; ++j)
+                arrLayout.rows[i].row = new bool[size.x];
+                for (int j = 0; j < size.x; ++j)
                     arrLayout.rows[i].row[j] = boolArr[j, i];
             }
 
-            arrLayout.width = sbxArr.x;
-            arrLayout.height = sbxArr.y;
+            arrLayout.width = size.x;
+            arrLayout.height = size.y;
 
             return arrLayout;
         }
